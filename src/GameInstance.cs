@@ -2,13 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Eppy;
-using frima.carcassonne.input;
-using frima.screenmanager;
-using com.zenmerix.api;
+using allalor.screenmanager;
 using com.zenmerix.@async;
 using UnityEngine;
-using AsmodeeNet.User;
 using Frima.Igloo.Sound;
 
 public class GameInstance : MonoBehaviour
@@ -546,7 +542,7 @@ public class GameInstance : MonoBehaviour
         {
             if ( m_DelayUpdatePlayerClock < 0f)
             {
-                MonoSingleton<AsmodeeManager>.Instance.DowManager.UpdatePlayerClock();
+                MonoSingleton<NordadexManager>.Instance.DowManager.UpdatePlayerClock();
 				m_DelayUpdatePlayerClock = UPDATE_PLAYER_TIME;
             }
             else
@@ -556,7 +552,7 @@ public class GameInstance : MonoBehaviour
         }
         else if(m_GameStarted && MonoSingleton<GameManager>.Instance.GameInfo.IsOnline && !m_NeedToReloadGame)
         {
-            if (!MonoSingleton<ConnectionManager>.Instance.Connected || MonoSingleton<AsmodeeManager>.Instance.DowManager.Persistence.ConnectedPlayer == null)
+            if (!MonoSingleton<ConnectionManager>.Instance.Connected || MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.ConnectedPlayer == null)
             {
                 if(m_DelayOnlineGameBrokenBackToMenu <= 0f)
                 {
@@ -821,15 +817,15 @@ public class GameInstance : MonoBehaviour
 
     private void OnReceiveGameList()
     {
-        if (!m_NeedToReloadGame && GameStarted && MonoSingleton<AsmodeeManager>.Instance.DowManager.Persistence.CurrentGameDetails != null)
+        if (!m_NeedToReloadGame && GameStarted && MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.CurrentGameDetails != null)
         {
-            List<StatusReport> tInProgressUserGameList = MonoSingleton<AsmodeeManager>.Instance.DowManager.CurrentInProgressUserGameList;
+            List<StatusReport> tInProgressUserGameList = MonoSingleton<NordadexManager>.Instance.DowManager.CurrentInProgressUserGameList;
             foreach (StatusReport tStatusReport in tInProgressUserGameList)
             {
                 // A reload is triggered when the server says it is my turn, yet the local current
                 // player differs from the server's next player while no game events are pending.
                 // This means the local state has missed a move.
-                if (tStatusReport.game_id == MonoSingleton<AsmodeeManager>.Instance.DowManager.Persistence.CurrentGameDetails.game_id
+                if (tStatusReport.game_id == MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.CurrentGameDetails.game_id
                     && tStatusReport.active_player == tStatusReport.next_player_ids[0]
                     && GameInfo.GetMyOnlinePlayer() != null
                     && GameInfo.GetMyOnlinePlayer().LocalPlayerID == tStatusReport.active_player

@@ -859,7 +859,7 @@ public class GameManager : MonoSingleton<GameManager> {
 		if (ApplicationManager.useDebugLog ) {Debug.Log("ShopScreen::OnBuyNewContentFail");}
 		if (aDisplayContent) {
 			MonoSingleton<AmplitudeManager>.Instance.ShopItemPurchaseConfirmedFirstParty = false;
-			string contentName = MonoSingleton<CarcaStoreDataManager>.Instance.GetItemMobile(aNewContent).TitleKey;
+			string contentName = MonoSingleton<CarcaStoreDataManager>.Instance.GetStoreItem(aNewContent).TitleKey;
 			string localizedMsg = LocalizationUtil.LocalizeString(ELocalizationSection.Error_msg, "CARC_ERROR_MAIN_MENU_POPUP_CANNOT_DOWNLOAD_DLC");
 			// The content name key is placed in front of the localized message as it is, without
 			// localizing it.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using frima.screenmanager;
+using allalor.screenmanager;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -236,7 +236,7 @@ public class GenericPopup : BaseScreen
 
         // Show returns null when the attached screen is not a GenericPopup, so callers must
         // null-check the result.
-        GenericPopup tmpDialog = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.Popup) as GenericPopup;
+        GenericPopup tmpDialog = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.GenericPopup) as GenericPopup;
 
         if (tmpDialog == null)
         {

@@ -186,9 +186,9 @@ public class HUDPlayer : MonoBehaviour
 
         // The avatar is set here only for humans when a player is connected; AI and tutorial
         // avatars are handled in SetAvatar.
-        if (MonoSingleton<AsmodeeManager>.Instance.DowManager.Persistence.ConnectedPlayer != null && aPlayer.Agent.PlayerType == EPlayerType.Human)
+        if (MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.ConnectedPlayer != null && aPlayer.Agent.PlayerType == EPlayerType.Human)
         {
-            if (aPlayer.WWWPlayerID == MonoSingleton<AsmodeeManager>.Instance.DowManager.Persistence.ConnectedPlayer.w_w_w_id)
+            if (aPlayer.WWWPlayerID == MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.ConnectedPlayer.w_w_w_id)
             {
                 m_Avatar.InitMyAvatar(m_IsOnlineGame);
             }
@@ -196,7 +196,7 @@ public class HUDPlayer : MonoBehaviour
             {
                 if (m_IsOnlineGame && aPlayer.WWWPlayerID != -1)
                 {
-                    m_Avatar.InitAvatar(MonoSingleton<AsmodeeManager>.Instance.DowManager.GetPlayerWithWWWId(aPlayer.WWWPlayerID), true);
+                    m_Avatar.InitAvatar(MonoSingleton<NordadexManager>.Instance.DowManager.GetPlayerWithWWWId(aPlayer.WWWPlayerID), true);
                 }
                 else
                 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.zenmerix;
 using com.zenmerix.async;
-using allalor.carcassonne.input;
 using allalor.screenmanager;
 
 /// <summary>

@@ -1,11 +1,7 @@
 using System;
-using frima.igloo.unity.managers;
-using frima.screenmanager;
-using SI.BR;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Carcassonne.Services;
 
 #pragma warning disable 414
 

@@ -38,17 +38,17 @@ public class PlayerMeepleInventory : MonoBehaviour
         FindInventory(EMeepleType.Follower).m_MeepleObj.SetActive(true);
 
         MaskFlag gameVersion = MonoSingleton<GameManager>.Instance.GameInfo.GameVersions;
-        if (gameVersion.HasFlag((int)EExpansion.Abbot))
+        if (gameVersion.HasFlag((int)EGameVersion.Abbot))
         {
             FindInventory(EMeepleType.Abbot).m_MeepleObj.SetActive(true);
         }
 
-        if (gameVersion.HasFlag((int)EExpansion.BigMeeple))
+        if (gameVersion.HasFlag((int)EGameVersion.BigMeeple))
         {
             FindInventory(EMeepleType.BigFollower).m_MeepleObj.SetActive(true);
         }
 
-        if (gameVersion.HasFlag((int)EExpansion.FarmersAndPigs))
+        if (gameVersion.HasFlag((int)EGameVersion.FarmersAndPigs))
         {
             FindInventory(EMeepleType.Builder).m_MeepleObj.SetActive(true);
             FindInventory(EMeepleType.Pig).m_MeepleObj.SetActive(true);

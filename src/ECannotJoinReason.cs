@@ -1,0 +1,6 @@
+public enum ECannotJoinReason {
+	None,
+	NotEnoughGamePlayed,
+	NotEnoughKarma,
+	NotEnoughRank,
+}

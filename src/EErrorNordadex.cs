@@ -1,0 +1,4 @@
+public enum EErrorNordadex {
+	GameServer_ConnectionFailed,
+	Login_BadCredentials,
+}

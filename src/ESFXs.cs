@@ -1,0 +1,5 @@
+public enum ESFXs {
+	GameBegins,
+	FeatureCompleted,
+	LowClock,
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Linq;
+using allalor.screenmanager;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The final scoreboard: a row per player, highest total first, with name and total. Continue
+/// leaves the game for the main menu.
+/// </summary>
+public class ScoreboardScreen : BaseScreen {
+	public Transform m_Rows;
+	public Button m_ContinueBtn;
+
+	private readonly List<CarcPlayer> m_Players = new List<CarcPlayer>();
+	private readonly List<TextMeshProUGUI> m_Totals = new List<TextMeshProUGUI>();
+
+	public List<CarcPlayer> Players { get { return m_Players; } }
+	public List<TextMeshProUGUI> Totals { get { return m_Totals; } }
+
+	protected override void Awake() {
+		base.Awake();
+		m_ContinueBtn.onClick.AddListener(OnContinueClick);
+	}
+
+	public void Initialize(List<CarcPlayer> aPlayers, ScoreSystem aScoreSystem) {
+		foreach (Transform row in m_Rows) {
+			Destroy(row.gameObject);
+		}
+		m_Players.Clear();
+		m_Totals.Clear();
+		foreach (CarcPlayer player in aPlayers.OrderByDescending(p => aScoreSystem.GetPlayerTotalScore(p))) {
+			TextMeshProUGUI total;
+			ScreenLayouts.BuildScoreRow(m_Rows, player, out total);
+			total.text = aScoreSystem.GetPlayerTotalScore(player).ToString();
+			m_Players.Add(player);
+			m_Totals.Add(total);
+		}
+	}
+
+	public void OnContinueClick() {
+		OnSecureClick(() => MonoSingleton<GameManager>.Instance.QuitGame());
+	}
+}

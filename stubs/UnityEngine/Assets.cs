@@ -1,0 +1,253 @@
+// Stand-in for the Unity engine: WWW over HttpClient, textures decoded with StbImageSharp, sprites, Network.player, camera, animator, canvas and audio state.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using StbImageSharp;
+using UnityEngine.Host;
+
+namespace UnityEngine
+{
+	/// <summary>A real HTTP GET started by the constructor; it progresses on its own.</summary>
+	public class WWW : IDisposable
+	{
+		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
+		Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+		byte[] m_Bytes = new byte[0];
+		string m_Error;
+		Texture2D m_Texture;
+		volatile bool m_Done;
+
+		public WWW(string url)
+		{
+			this.url = url;
+			Engine.s_Requests.Add(Task.Run(() => Fetch(url)));
+		}
+
+		async Task Fetch(string address)
+		{
+			var headers = new Dictionary<string, string>();
+			try
+			{
+				using (var resp = await s_Client.GetAsync(address, m_Cancel.Token))
+				{
+					m_Bytes = await resp.Content.ReadAsByteArrayAsync(m_Cancel.Token);
+					headers["STATUS"] = string.Format("HTTP/{0}.{1} {2} {3}", resp.Version.Major, resp.Version.Minor, (int)resp.StatusCode, resp.ReasonPhrase);
+					foreach (var h in resp.Headers.Concat(resp.Content.Headers)) headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+					if (!resp.IsSuccessStatusCode) m_Error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+				}
+			}
+			catch (OperationCanceledException) when (m_Cancel.IsCancellationRequested) { m_Error = "Request aborted"; }
+			catch (Exception e) { m_Error = e.InnerException?.Message ?? e.Message; }
+			m_Headers = headers;
+			m_Done = true;
+		}
+
+		public string url { get; }
+		public bool isDone => m_Done;
+		public string error => m_Done ? m_Error : null;
+		public byte[] bytes => m_Done ? m_Bytes : new byte[0];
+		public string text => System.Text.Encoding.UTF8.GetString(bytes);
+		public Dictionary<string, string> responseHeaders => m_Done ? m_Headers : new Dictionary<string, string>();
+
+		/// <summary>The body decoded as PNG or JPEG, or null when it is neither.</summary>
+		public Texture2D texture
+		{
+			get
+			{
+				if (m_Texture == null && m_Done) m_Texture = Texture2D.Decode(m_Bytes, true);
+				return m_Texture;
+			}
+		}
+
+		public void Dispose() { if (!m_Done) m_Cancel.Cancel(); }
+	}
+
+	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public TextureWrapMode wrapMode { get; set; }
+	}
+
+	/// <summary>RGBA pixels, row 0 at the bottom as the engine stores them.</summary>
+	public sealed class Texture2D : Texture
+	{
+		byte[] m_Pixels;
+		int m_Width, m_Height;
+
+		public Texture2D(int width, int height) => Resize(width, height);
+		public override int width { get => m_Width; set { Resize(value, m_Height); } }
+		public override int height { get => m_Height; set { Resize(m_Width, value); } }
+
+		public bool Resize(int width, int height)
+		{
+			m_Width = Math.Max(0, width);
+			m_Height = Math.Max(0, height);
+			m_Pixels = new byte[m_Width * m_Height * 4];
+			return true;
+		}
+
+		/// <summary>Replaces size and pixels with a PNG or JPEG image; false when the data is neither.</summary>
+		public bool LoadImage(byte[] data) => Load(data, true);
+
+		bool Load(byte[] data, bool pngOrJpegOnly)
+		{
+			if (data == null || data.Length < 4) return false;
+			bool png = data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G', jpg = data[0] == 0xFF && data[1] == 0xD8;
+			if (pngOrJpegOnly && !png && !jpg) return false;
+			ImageResult img;
+			try { img = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha); }
+			catch (Exception) { return false; }
+			if (img == null) return false;
+			Resize(img.Width, img.Height);
+			int row = img.Width * 4;
+			for (int y = 0; y < img.Height; y++) Buffer.BlockCopy(img.Data, (img.Height - 1 - y) * row, m_Pixels, y * row, row);
+			return true;
+		}
+
+		internal static Texture2D Decode(byte[] data, bool pngOrJpegOnly)
+		{
+			var t = new Texture2D(0, 0);
+			return t.Load(data, pngOrJpegOnly) ? t : null;
+		}
+
+		public Color GetPixel(int x, int y)
+		{
+			if (m_Width == 0 || m_Height == 0) return Color.clear;
+			int i = (Math.Max(0, Math.Min(y, m_Height - 1)) * m_Width + Math.Max(0, Math.Min(x, m_Width - 1))) * 4;
+			return new Color(m_Pixels[i] / 255f, m_Pixels[i + 1] / 255f, m_Pixels[i + 2] / 255f, m_Pixels[i + 3] / 255f);
+		}
+
+		public void SetPixel(int x, int y, Color c)
+		{
+			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
+			int i = (y * m_Width + x) * 4;
+			m_Pixels[i] = ToByte(c.r); m_Pixels[i + 1] = ToByte(c.g); m_Pixels[i + 2] = ToByte(c.b); m_Pixels[i + 3] = ToByte(c.a);
+		}
+
+		static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+		public byte[] GetRawTextureData() => (byte[])m_Pixels.Clone();
+		public void Apply() { }
+	}
+
+	public sealed class Sprite : Object
+	{
+		Sprite() { }
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		public Vector2 pivot { get; private set; }
+		public float pixelsPerUnit { get; private set; }
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+		{
+			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, m_Name = texture != null ? texture.name : "" };
+		}
+	}
+
+	public struct NetworkPlayer
+	{
+		public NetworkPlayer(string ip, int port) : this() { ipAddress = ip; this.port = port; externalIP = "UNASSIGNED_SYSTEM_ADDRESS"; externalPort = 65535; guid = Network.s_Guid; }
+		public string ipAddress { get; set; }
+		public int port { get; set; }
+		public string externalIP { get; set; }
+		public int externalPort { get; set; }
+		public string guid { get; set; }
+		public override string ToString() => ipAddress;
+	}
+
+	public static class Network
+	{
+		internal static readonly string s_Guid = ((ulong)new Random().NextInt64(1, long.MaxValue)).ToString();
+		/// <summary>This machine's player; a test may set it to stand for a network change.</summary>
+		public static NetworkPlayer player { get; set; } = new NetworkPlayer("127.0.0.1", 0);
+	}
+
+	public sealed class Camera : Behaviour
+	{
+		public static Camera main => Engine.Find(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+		public float fieldOfView { get; set; } = 60f;
+		public bool orthographic { get; set; }
+		public float orthographicSize { get; set; } = 5f;
+		public float depth { get; set; }
+	}
+
+	/// <summary>Keeps the parameters that scripts set; a trigger reads as a set bool until it is reset.</summary>
+	public class Animator : Behaviour
+	{
+		[NonSerialized] readonly Dictionary<string, float> m_Params = new Dictionary<string, float>();
+		float Get(string name) { float v; return m_Params.TryGetValue(name, out v) ? v : 0f; }
+		public float speed { get; set; } = 1f;
+		public void SetBool(string name, bool value) => m_Params[name] = value ? 1f : 0f;
+		public bool GetBool(string name) => Get(name) != 0f;
+		public void SetTrigger(string name) => m_Params[name] = 1f;
+		public void ResetTrigger(string name) => m_Params[name] = 0f;
+		public void SetInteger(string name, int value) => m_Params[name] = value;
+		public int GetInteger(string name) => (int)Get(name);
+		public void SetFloat(string name, float value) => m_Params[name] = value;
+		public float GetFloat(string name) => Get(name);
+	}
+
+	public sealed class MaterialPropertyBlock
+	{
+		readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+		public void Clear() => m_Values.Clear();
+		public void SetColor(string name, Color value) => m_Values[name] = value;
+		public Color GetColor(string name) { object v; return m_Values.TryGetValue(name, out v) && v is Color c ? c : Color.clear; }
+		public void SetFloat(string name, float value) => m_Values[name] = value;
+		public float GetFloat(string name) { object v; return m_Values.TryGetValue(name, out v) && v is float f ? f : 0f; }
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public sealed class Canvas : Behaviour
+	{
+		public int sortingOrder { get; set; }
+		public bool overrideSorting { get; set; }
+		public float scaleFactor { get; set; } = 1f;
+	}
+
+	public sealed class AudioClip : Object
+	{
+		AudioClip() { }
+		public int samples { get; private set; }
+		public int channels { get; private set; }
+		public int frequency { get; private set; }
+		public float length => frequency > 0 ? (float)samples / frequency : 0f;
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { m_Name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+		}
+	}
+
+	/// <summary>Nothing is heard: it tracks what plays, and keeps every one-shot clip in PlayedOneShots.</summary>
+	public sealed class AudioSource : Behaviour
+	{
+		[NonSerialized] public List<AudioClip> PlayedOneShots = new List<AudioClip>();
+		[NonSerialized] bool m_Playing;
+		[NonSerialized] float m_Start;
+		public AudioClip clip { get; set; }
+		public bool loop { get; set; }
+		public float volume { get; set; } = 1f;
+		public float pitch { get; set; } = 1f;
+		public bool mute { get; set; }
+
+		public void Play()
+		{
+			m_Playing = clip != null;
+			m_Start = Time.unscaledTime;
+		}
+
+		public void Stop() => m_Playing = false;
+		public bool isPlaying => m_Playing && isActiveAndEnabled && clip != null && (loop || Time.unscaledTime - m_Start < clip.length);
+		public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+		public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) PlayedOneShots.Add(clip); }
+	}
+}
