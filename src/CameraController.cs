@@ -94,10 +94,6 @@ public class CameraController : MonoBehaviour
 		mOriSM.SetState(CAM_STATE.IDLE);
 	}
 
-	/// <summary>
-	/// Position is checked first, and CheckPriority stores the data's priority. If aData.m_Pos has
-	/// a priority that compares greater than aPriority, the orientation half is then rejected.
-	/// </summary>
 	public void		MoveTo(CamMoveTo aData, CAM_PRIORITY aPriority = CAM_PRIORITY.LOW)
 	{
 		MoveToPos(aData.m_Pos, aPriority);
@@ -267,8 +263,8 @@ public class CameraController : MonoBehaviour
 
 	/// <summary>
 	/// A request is rejected when the stored priority compares greater than the caller's. On
-	/// acceptance the data's priority is stored, not aPriority. Only this method writes
-	/// m_CurrentPriority, so SetIdle and finishing a move never lower it.
+	/// acceptance the caller's priority is stored. Only this method writes m_CurrentPriority, so
+	/// SetIdle and finishing a move never lower it.
 	/// </summary>
 	private bool	CheckPriority(CamDataBase aData, CAM_PRIORITY aPriority)
 	{
@@ -277,7 +273,7 @@ public class CameraController : MonoBehaviour
 			return (false);
 		}
 
-		m_CurrentPriority = aData.m_Priority;
+		m_CurrentPriority = aPriority;
 		return (true);
 	}
 }

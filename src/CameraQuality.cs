@@ -48,9 +48,10 @@ public class CameraQuality : MonoBehaviour
 				componentsToDeactivate = m_DeactivateOnMedium;
 			}
 
-			// The low list is enabled before the chosen list is disabled. An entry in both lists
+			// Both lists are enabled before the chosen list is disabled. An entry in both lists
 			// therefore ends up disabled.
 			EnableComponents(m_DeactivateOnLow);//always L to M, M to H
+			EnableComponents(m_DeactivateOnMedium);
 			DisableComponents(componentsToDeactivate);
 		}
 	}
