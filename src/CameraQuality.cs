@@ -48,10 +48,9 @@ public class CameraQuality : MonoBehaviour
 				componentsToDeactivate = m_DeactivateOnMedium;
 			}
 
-			// Both lists are enabled before the chosen list is disabled. An entry in both lists
+			// The low list is enabled before the chosen list is disabled. An entry in both lists
 			// therefore ends up disabled.
 			EnableComponents(m_DeactivateOnLow);//always L to M, M to H
-			EnableComponents(m_DeactivateOnMedium);
 			DisableComponents(componentsToDeactivate);
 		}
 	}

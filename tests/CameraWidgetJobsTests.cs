@@ -167,9 +167,9 @@ public class CameraWidgetJobsTests
 			Behaviour low = Make<ForceRectTransformToPosition>("Low", f => f.m_RectTransform = (RectTransform)f.transform);
 			Behaviour medium = Make<ForceRectTransformToPosition>("Medium", f => f.m_RectTransform = (RectTransform)f.transform);
 			QualitySettings.SetQualityLevel(0);
-			Make<CameraQuality>("Camera", q => { q.m_DeactivateOnLow = new List<MonoBehaviour> { (MonoBehaviour)low }; q.m_DeactivateOnMedium = new List<MonoBehaviour> { (MonoBehaviour)medium }; });
+			Make<CameraQuality>("Camera", q => { q.m_DeactivateOnLow = new List<MonoBehaviour> { (MonoBehaviour)low, (MonoBehaviour)medium }; q.m_DeactivateOnMedium = new List<MonoBehaviour> { (MonoBehaviour)medium }; });
 			Engine.Frame();
-			Assert.Equal((false, true), (low.enabled, medium.enabled));
+			Assert.Equal((false, false), (low.enabled, medium.enabled));
 			QualitySettings.SetQualityLevel(1);
 			Engine.Frame();
 			Assert.Equal((true, false), (low.enabled, medium.enabled));
@@ -179,7 +179,7 @@ public class CameraWidgetJobsTests
 			Application.isMobilePlatform = true;
 			QualitySettings.SetQualityLevel(1);
 			Engine.Frame();
-			Assert.Equal((false, true), (low.enabled, medium.enabled));
+			Assert.Equal((false, false), (low.enabled, medium.enabled));
 		}
 		finally
 		{
