@@ -861,9 +861,7 @@ public class GameManager : MonoSingleton<GameManager> {
 			MonoSingleton<AmplitudeManager>.Instance.ShopItemPurchaseConfirmedFirstParty = false;
 			string contentName = MonoSingleton<CarcaStoreDataManager>.Instance.GetStoreItem(aNewContent).TitleKey;
 			string localizedMsg = LocalizationUtil.LocalizeString(ELocalizationSection.Error_msg, "CARC_ERROR_MAIN_MENU_POPUP_CANNOT_DOWNLOAD_DLC");
-			// The content name key is placed in front of the localized message as it is, without
-			// localizing it.
-			string finalMessage = contentName + localizedMsg;
+			string finalMessage = LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, contentName) + localizedMsg;
 			GenericPopup.Show(finalMessage, ELocalizationSection.Error_msg, GenericPopup.EPopupButtons.Ok, result => {
 				if (ApplicationManager.useDebugLog) {Debug.Log("ShopScreen::OnBuyNewContentFail hide error popup");}
 				MonoSingleton<GenericEventManager>.Instance.Dispatch(EGlobalEvent.OnBuyNewContentFail, aNewContent);
