@@ -79,6 +79,11 @@ public static class SceneLayouts {
 			}
 		});
 		Persistent<GameManager>(BindGameManager);
+		if (!MonoSingleton<Allalor.Igloo.CheatManager.CheatManager>.IsInstantiated) {
+			GameObject cheats = new GameObject("CarcCheatManager");
+			cheats.AddComponent<CarcCheatManager>();
+			Object.DontDestroyOnLoad(cheats);
+		}
 	}
 
 	/// <summary>
