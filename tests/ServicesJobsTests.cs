@@ -317,7 +317,7 @@ public class ServicesJobsTests
 	public void PressingOTogglesTheCheatScreenAndFetchesTheListOnce()
 	{
 		TestWorld.Boot();
-		CarcCheatManager cheats = new GameObject("CheatManager").AddComponent<CarcCheatManager>();
+		CarcCheatManager cheats = (CarcCheatManager)MonoSingleton<CheatManager>.Instance;
 		for (int i = 0; i < 3; i++)
 		{
 			Engine.PressKey(KeyCode.O);
