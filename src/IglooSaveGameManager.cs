@@ -90,15 +90,6 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager> {
 		SaveProfile();
 	}
 
-	/// <summary>
-	/// Counts a finished game for the profile.
-	/// </summary>
-	public void SaveGamePlayed(bool aWon) {
-		DataProfile.m_GamePlayed++;
-		DataProfile.m_IsLastGameWon = aWon;
-		SaveProfile();
-	}
-
 	public void SaveProfile() {
 		Write(PROFILE_FILE, DataProfile);
 	}
