@@ -233,8 +233,7 @@ public class HUDPlayer : MonoBehaviour
 		// Parses the shown text as well; the shine fires only when points go up.
 		if (System.Int32.Parse(PointsNumberTxt.text) < aNumbPoints) 
 		{
-			// Uses the meeple animator for the points shine, not PointsAnimator.
-			MeepleAnimator.SetTrigger ("ShineTrigger");
+			PointsAnimator.SetTrigger ("ShineTrigger");
 		}
 
         PointsNumberTxt.text = "" + aNumbPoints;
