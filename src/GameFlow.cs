@@ -44,6 +44,7 @@ public class GameFlow
 				break;
 			case EGamePhase.DrawTile:
 				CurrentTile = MonoSingleton<TileManager>.Instance.DrawTile(game.Board.BoardState);
+				game.HUD.SetCurrentPlayer(info.CurrentPlayer);
 				Phase = CurrentTile != null ? EGamePhase.PlayTurn : EGamePhase.EndGame;
 				break;
 			case EGamePhase.PlayTurn:
