@@ -133,12 +133,14 @@ public class CarcPlayer : NordadexPlayer
 	}
 
 	/// <summary>
-	/// The player of my online account.
+	/// The player of my online account; a player with no account is me when a human plays it here.
 	/// </summary>
 	public bool IsMeReally()
 	{
+		if (WWWPlayerID == -1)
+			return Agent != null && Agent.PlayerType == EPlayerType.Human;
 		Player me = NordadexGameInfo.GetMyOnlinePlayerAccount();
-		return me != null && WWWPlayerID != -1 && WWWPlayerID == me.w_w_w_id;
+		return me != null && WWWPlayerID == me.w_w_w_id;
 	}
 
 	public void SetClock(double aTotalSeconds, double aRemainingSeconds)
