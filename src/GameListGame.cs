@@ -121,12 +121,12 @@ public class GameListGame : MonoBehaviour
 
   public void Update()
   {
-    // Runs every frame and sets the join button from the connection state alone, overriding the
-    // CanJoin result set in UpdateVisual.
+    // Runs every frame: Join is enabled only while connected and authenticated, and only when
+    // CanJoin allowed it in UpdateVisual.
     if (!MonoSingleton<ConnectionManager>.Instance.Connected || MonoSingleton<NordadexManager>.Instance.DowManager.ServerConnection.ConnectionState != NordadexDigital.PlayReal.Plugin.Network.ConnectionState.Authenticated)
       this.m_JoinBtn.interactable = false;
     else
-      this.m_JoinBtn.interactable = true;
+      this.m_JoinBtn.interactable = this.m_CannotJoinReason == ECannotJoinReason.None;
   }
 
   public void OnShowStatClick()
