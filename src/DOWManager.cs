@@ -199,6 +199,13 @@ public class DOWManager {
 		}
 		Persistence.CurrentGameDetails = details;
 		IsGameStarted = aGame.status == GameStatus.in_progress;
+		// The game's seats: players who forfeited, left or ran out of time play on as robots.
+		foreach (Player player in aGame.players) {
+			bool gone = aGame.forfeiters.Contains(player.id) || aGame.left_players.Contains(player.id) || aGame.clock.Exists(c => c.player_id == player.id && c.clock.remaining <= 0);
+			CarcPlayer seat = new CarcPlayer(player);
+			seat.Agent = gone && player.id != GetMyPlayer().id ? (Agent)new AIAgent(EAILevel.Medium) : new HumanAgent();
+			MonoSingleton<NordadexManager>.Instance.GameInfo.AddPlayer(seat);
+		}
 		ServerConnection.SwitchedToGameRequest(aGame.game_id);
 	}
 

@@ -207,6 +207,7 @@ public class OnlineJobsTests
 		Assert.True(Is(EScreen.LoadingScreen));
 		TestWorld.Until(() => GM.Game != null && Is(EScreen.HUDScreen));
 		Assert.True(GM.GameInfo.IsOnline);
+		Assert.Equal(new[] { "Ann", Me.name }, GM.GameInfo.Players.Select(p => p.Name));
 		Assert.Equal(game.Id, Dow.ServerConnection.GameId);
 	}
 
