@@ -86,6 +86,10 @@ public static class Program
 				}
 			}
 		}
+		foreach (Allalor.Igloo.CheatManager.CheatDisplay cheats in UnityEngine.Object.FindObjectsOfType<Allalor.Igloo.CheatManager.CheatDisplay>())
+		{
+			text.Append("[Cheats]\n  ").Append(cheats.Content.Trim()).Append("\n");
+		}
 		return text.ToString();
 	}
 
