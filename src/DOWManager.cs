@@ -199,12 +199,22 @@ public class DOWManager {
 		}
 		Persistence.CurrentGameDetails = details;
 		IsGameStarted = aGame.status == GameStatus.in_progress;
-		// The game's seats: players who forfeited, left or ran out of time play on as robots.
+		CarcGameInfo info = MonoSingleton<NordadexManager>.Instance.GameInfo;
+		if (details.configuration != null) {
+			CarcGameConfigurationData data = info.ExtractGameData(details.configuration);
+			info.SetExpansion(data.GameVersions);
+			info.SetOption(data.GameOptions);
+		}
+		// The game's seats with their clocks: players who forfeited, left or ran out of time play on as robots.
 		foreach (Player player in aGame.players) {
-			bool gone = aGame.forfeiters.Contains(player.id) || aGame.left_players.Contains(player.id) || aGame.clock.Exists(c => c.player_id == player.id && c.clock.remaining <= 0);
+			PlayerClock clock = aGame.clock.Find(c => c.player_id == player.id);
+			bool gone = aGame.forfeiters.Contains(player.id) || aGame.left_players.Contains(player.id) || (clock != null && clock.clock.remaining <= 0);
 			CarcPlayer seat = new CarcPlayer(player);
 			seat.Agent = gone && player.id != GetMyPlayer().id ? (Agent)new AIAgent(EAILevel.Medium) : new HumanAgent();
-			MonoSingleton<NordadexManager>.Instance.GameInfo.AddPlayer(seat);
+			info.AddPlayer(seat);
+			if (clock != null && seat.ClockArmed()) {
+				seat.SetClock(seat.GetGameTotalTime().TotalSeconds, clock.clock.remaining);
+			}
 		}
 		ServerConnection.SwitchedToGameRequest(aGame.game_id);
 	}
@@ -217,7 +227,7 @@ public class DOWManager {
 	public void UpdatePlayerClock() {
 		CarcGameInfo gameInfo = MonoSingleton<NordadexManager>.Instance.GameInfo;
 		CarcPlayer me = gameInfo != null ? gameInfo.GetMyOnlinePlayer() as CarcPlayer : null;
-		if (me != null && Persistence.CurrentGameDetails != null) {
+		if (me != null && me.ClockArmed() && Persistence.CurrentGameDetails != null) {
 			ServerConnection.UpdateClock(Persistence.CurrentGameDetails.game_id, me.GetRemainingTime().TotalSeconds);
 		}
 	}

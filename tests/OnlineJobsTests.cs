@@ -202,12 +202,15 @@ public class OnlineJobsTests
 	public void ResumingARunningOnlineGameLoadsTheGameScene()
 	{
 		Boot();
-		ServerGame game = S.AddGame(Conf(), GameStatus.in_progress, Ann, Me);
+		ServerGame game = S.AddGame(Conf(aExp: 3), GameStatus.in_progress, Ann, Me);
+		game.Status.clock[0].clock.remaining = 1200;
 		GM.ResumeOnlineGame(game.Id);
 		Assert.True(Is(EScreen.LoadingScreen));
 		TestWorld.Until(() => GM.Game != null && Is(EScreen.HUDScreen));
 		Assert.True(GM.GameInfo.IsOnline);
 		Assert.Equal(new[] { "Ann", Me.name }, GM.GameInfo.Players.Select(p => p.Name));
+		Assert.True(GM.GameInfo.GameVersions.HasFlag((int)EGameVersion.Abbot));
+		Assert.InRange(GM.GameInfo.Players[0].GetRemainingTime().TotalSeconds, 1100, 1200);
 		Assert.Equal(game.Id, Dow.ServerConnection.GameId);
 	}
 
