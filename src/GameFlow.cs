@@ -141,6 +141,7 @@ public class GameFlow
 			meeples.ForEach(m => ReturnMeeple(aManager, m));
 		}
 		Phase = EGamePhase.Over;
+		MonoSingleton<IglooSaveGameManager>.Instance.SaveGamePlayed(game.ScoreSystem.GetWinners().Exists(p => p.IsMeReally()));
 		if (MonoSingleton<AchievementManager>.Instance != null)
 			MonoSingleton<AchievementManager>.Instance.OnGameEnded(aInfo.Players, game.ScoreSystem.GetWinners());
 		game.StartEndOfGameSequence();

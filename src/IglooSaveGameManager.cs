@@ -90,6 +90,15 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager> {
 		SaveProfile();
 	}
 
+	/// <summary>
+	/// Counts a finished game for the rate-my-app rules.
+	/// </summary>
+	public void SaveGamePlayed(bool aWon) {
+		DataProfile.m_GamePlayed++;
+		DataProfile.m_IsLastGameWon = aWon;
+		SaveProfile();
+	}
+
 	public void SaveProfile() {
 		Write(PROFILE_FILE, DataProfile);
 	}

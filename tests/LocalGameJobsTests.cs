@@ -48,6 +48,16 @@ public class LocalGameJobsTests
 	static Region Root(ERegionType aType) { return Game.Board.BoardState.GetAllRootRegions().First(r => r.Type == aType); }
 
 	[Fact]
+	public void APlayedOutGameCountsForTheProfilesRateRules()
+	{
+		Start(2);
+		Info.Players[0].Agent = new AIAgent(EAILevel.Easy);
+		W.Until(() => W.Open(EScreen.ResultScreen), 5000);
+		Assert.Equal(1, IglooSaveGameManager.Instance.DataProfile.m_GamePlayed);
+		Assert.False(IglooSaveGameManager.Instance.DataProfile.m_IsLastGameWon);
+	}
+
+	[Fact]
 	public void LoadGameBuildsTheBoardAndHudPlaysTheSoundsAndStartsTheGame()
 	{
 		Start(2, EGameVersion.Abbot);
