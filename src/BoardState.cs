@@ -26,7 +26,6 @@ public class BoardState
 
 	public int TileCount => m_Placements.Count;
 
-	public List<PlacedTile> Placements => m_Placements;
 
 	public List<MeepleData> Meeples => m_Meeples;
 

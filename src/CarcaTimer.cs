@@ -14,10 +14,6 @@ public class CarcaTimer {
 		IsRunning = true;
 	}
 
-	public void Stop() {
-		IsRunning = false;
-	}
-
 	public void Update() {
 		if (!IsRunning) {
 			return;

@@ -22,8 +22,6 @@ namespace Allalor.Igloo.CheatManager {
 
 		protected bool CheatsSearched { get; private set; }
 		public int FetchCount { get; private set; }
-		public List<Cheat> Cheats { get { return new List<Cheat>(m_Cheats); } }
-		public CheatDisplay Display { get { return m_Display; } }
 
 		protected override void Init() {
 			m_KeyCheats = FindCheats();

@@ -16,7 +16,6 @@ public class CreateGameScreen2 : BaseScreen {
 	protected List<ExpansionScript> m_ExpansionScript = new List<ExpansionScript>();
 	protected EGameVersion m_ExpansionSelected = EGameVersion.Base;
 
-	public int CurrentKarmaLevel { get { return m_CurrentKarmaLevel; } }
 	public List<ExpansionScript> ExpansionScripts { get { return m_ExpansionScript; } }
 
 	protected override void Awake() {

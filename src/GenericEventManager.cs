@@ -23,8 +23,6 @@ public class GenericEventManager : MonoSingleton<GenericEventManager> {
 	private readonly Dictionary<EGlobalEvent, List<Listener>> m_Listeners = new Dictionary<EGlobalEvent, List<Listener>>();
 	private readonly List<PendingEvent> m_Pending = new List<PendingEvent>();
 
-	public int PendingCount { get { return m_Pending.Count; } }
-
 	public void AddListener(EGlobalEvent aEvent, Action aCallback) {
 		Add(aEvent, aCallback, args => aCallback());
 	}
@@ -47,11 +45,6 @@ public class GenericEventManager : MonoSingleton<GenericEventManager> {
 
 	public void RemoveListener<T1, T2>(EGlobalEvent aEvent, Action<T1, T2> aCallback) {
 		Remove(aEvent, aCallback);
-	}
-
-	public int ListenerCount(EGlobalEvent aEvent) {
-		List<Listener> listeners;
-		return m_Listeners.TryGetValue(aEvent, out listeners) ? listeners.Count : 0;
 	}
 
 	public void Dispatch(EGlobalEvent aEvent, params object[] aArgs) {

@@ -8,7 +8,6 @@ public class MeepleAnimManager : MonoBehaviour
 {
 	private readonly List<MeepleBounce> m_ActiveAnimators = new List<MeepleBounce>();
 
-	public List<MeepleBounce> ActiveAnimators => m_ActiveAnimators;
 
 	public void SetActiveAnimator(MeepleBounce aBounce, bool aActive)
 	{

@@ -19,7 +19,6 @@ public class ResultScreen : BaseScreen {
 
 	private readonly List<TextMeshProUGUI> m_Points = new List<TextMeshProUGUI>();
 
-	public List<TextMeshProUGUI> Points { get { return m_Points; } }
 
 	protected override void Awake() {
 		base.Awake();

@@ -31,10 +31,6 @@ public class SoundManager : MonoSingleton<SoundManager> {
 		m_InGameMusic = CreateClip("InGameMusic");
 	}
 
-	public AudioClip GetClip(ESFXs aSound) {
-		return m_SFXClips[aSound];
-	}
-
 	public void PlaySound(ESFXs aSound) {
 		m_SFXSource.PlayOneShot(m_SFXClips[aSound]);
 	}

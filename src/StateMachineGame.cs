@@ -13,7 +13,6 @@ public class StateMachineGame {
 	private CAM_STATE m_Current;
 	private float m_EnterTime;
 
-	public CAM_STATE CurrentState { get { return m_Current; } }
 
 	/// <summary>
 	/// Seconds since the current state was entered.

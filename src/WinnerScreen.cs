@@ -13,7 +13,6 @@ public class WinnerScreen : BaseScreen {
 
 	private List<CarcPlayer> m_Winners = new List<CarcPlayer>();
 
-	public List<CarcPlayer> Winners { get { return m_Winners; } }
 
 	protected override void Awake() {
 		base.Awake();
