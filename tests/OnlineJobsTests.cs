@@ -55,15 +55,13 @@ public class OnlineJobsTests
 		return filter;
 	}
 
-	/// <summary>A started online match of Ann (active on the server), me and Bob, played here by Ann and me; aMeFirst puts me in the first local seat.</summary>
+	/// <summary>A started online match of me, Ann and Bob, seated by the rejoin; aMeFirst puts me in the first seat, else Ann.</summary>
 	static ServerGame Match(bool aMeFirst = true)
 	{
-		ServerGame game = S.AddGame(Conf(), GameStatus.in_progress, Ann, Me, Bob);
+		ServerGame game = S.AddGame(Conf(), GameStatus.in_progress, aMeFirst ? Me : Ann, aMeFirst ? Ann : Me, Bob);
 		CarcGameInfo info = GM.GameInfo;
 		info.IsOnline = true;
 		info.SetOption(info.ExtractGameData(game.Details.configuration).GameOptions);
-		info.AddPlayer(new CarcPlayer(aMeFirst ? Me : Ann));
-		info.AddPlayer(new CarcPlayer(aMeFirst ? Ann : Me));
 		Dow.RejoinGame(game.Status);
 		GM.LoadGame();
 		TestWorld.Until(() => GM.Game != null && GM.Game.GameStarted);
