@@ -208,7 +208,7 @@ public class DOWManager {
 		// The game's seats with their clocks: players who forfeited, left or ran out of time play on as robots.
 		foreach (Player player in aGame.players) {
 			PlayerClock clock = aGame.clock.Find(c => c.player_id == player.id);
-			bool gone = aGame.forfeiters.Contains(player.id) || aGame.left_players.Contains(player.id) || (clock != null && clock.clock.remaining <= 0);
+			bool gone = HasLeft(aGame, player.id) || IsOutOfTime(aGame, player.id);
 			CarcPlayer seat = new CarcPlayer(player);
 			seat.Agent = gone && player.id != GetMyPlayer().id ? (Agent)new AIAgent(EAILevel.Medium) : new HumanAgent();
 			info.AddPlayer(seat);
@@ -309,6 +309,14 @@ public class DOWManager {
 		}
 	}
 
+	private static bool HasLeft(StatusReport aGame, int aPlayerId) {
+		return aGame.forfeiters.Contains(aPlayerId) || aGame.left_players.Contains(aPlayerId);
+	}
+
+	private static bool IsOutOfTime(StatusReport aGame, int aPlayerId) {
+		return aGame.clock.Exists(entry => entry.player_id == aPlayerId && entry.clock.remaining <= 0);
+	}
+
 	private void OnUserGames(List<StatusReport> aReports, List<GameDetails> aDetails) {
 		foreach (GameDetails details in aDetails) {
 			m_GameDetails[details.game_id] = details;
@@ -320,8 +328,8 @@ public class DOWManager {
 		foreach (StatusReport report in aReports) {
 			report.players.ForEach(Remember);
 			bool running = report.status == GameStatus.in_progress;
-			bool gone = report.forfeiters.Contains(myId) || report.left_players.Contains(myId);
-			bool outOfTime = report.clock.Exists(entry => entry.player_id == myId && entry.clock.remaining <= 0);
+			bool gone = HasLeft(report, myId);
+			bool outOfTime = IsOutOfTime(report, myId);
 			if (running) {
 				inProgress.Add(report);
 			}

@@ -63,9 +63,13 @@ public class LoginPopup : BaseScreen {
 	}
 
 	private void Finish(bool aResult) {
+		ScreenManager.Instance.RemoveScreen(this);
+		Report(aResult);
+	}
+
+	private void Report(bool aResult) {
 		List<Action<bool>> callbacks = m_Callbacks;
 		m_Callbacks = new List<Action<bool>>();
-		ScreenManager.Instance.RemoveScreen(this);
 		foreach (Action<bool> callback in callbacks) {
 			callback(aResult);
 		}
@@ -74,10 +78,6 @@ public class LoginPopup : BaseScreen {
 	/// <summary>A popup removed from outside (a lost connection) reports false to those still waiting.</summary>
 	protected override void OnDestroy() {
 		base.OnDestroy();
-		List<Action<bool>> callbacks = m_Callbacks;
-		m_Callbacks = new List<Action<bool>>();
-		foreach (Action<bool> callback in callbacks) {
-			callback(false);
-		}
+		Report(false);
 	}
 }
