@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using NordadexDigital.PlayReal.Plugin.Network;
 
 /// <summary>
 /// Compares this build's version with the client version the game server gives. Each check calls
@@ -12,7 +11,10 @@ public class OnlineVersionChecker {
 	public const string DEFAULT_VERSION = "1.0.0";
 
 	private readonly List<Action<bool, bool>> m_Callbacks = new List<Action<bool, bool>>();
-	private ServerConnection m_Connection;
+
+	public OnlineVersionChecker() {
+		MonoSingleton<NordadexManager>.Instance.DowManager.ServerConnection.VersionEvent += OnServerVersion;
+	}
 
 	/// <summary>This build's version: the build info's when it has one.</summary>
 	public static string LocalVersion {
@@ -24,17 +26,8 @@ public class OnlineVersionChecker {
 	}
 
 	public void HasLatestVersion(Action<bool, bool> aCallback) {
-		ServerConnection connection = MonoSingleton<NordadexManager>.Instance.DowManager.ServerConnection;
-		if (connection != m_Connection) {
-			if (m_Connection != null) {
-				m_Connection.VersionEvent -= OnServerVersion;
-			}
-			m_Callbacks.Clear();
-			m_Connection = connection;
-			m_Connection.VersionEvent += OnServerVersion;
-		}
 		m_Callbacks.Add(aCallback);
-		connection.RequestClientVersion();
+		MonoSingleton<NordadexManager>.Instance.DowManager.ServerConnection.RequestClientVersion();
 	}
 
 	/// <summary>True when aLocal is aServer or newer; versions that are not numbers must be equal.</summary>
