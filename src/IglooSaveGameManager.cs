@@ -13,8 +13,6 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager> {
 	private const string SETTINGS_FILE = "Settings.json";
 	private const string IAP_STORE_FILE = "IAPStore.json";
 
-	private string m_SaveGamePath;
-
 	public ProfileData DataProfile { get; private set; }
 	public SettingsData DataSettings { get; private set; }
 	public IAPStoreData DataIAPStore { get; private set; }
@@ -25,15 +23,10 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager> {
 	public string CurrentSaveGame { get; set; }
 
 	/// <summary>
-	/// The saved-games folder, found once; SaveGame with resetSaveGamePath finds it again.
+	/// The saved-games folder, found anew on each use.
 	/// </summary>
 	public string SaveGamePath {
-		get {
-			if (m_SaveGamePath == null) {
-				ResetSaveGamePath();
-			}
-			return m_SaveGamePath;
-		}
+		get { return Path.Combine(Application.persistentDataPath, GameManager.SAVEGAME_PATH); }
 	}
 
 	public int LocalSaveGameCount { get { return SaveGameDataManager.Count(SaveGamePath); } }
@@ -60,9 +53,6 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager> {
 	}
 
 	public void SaveGame(string aFileName, string aData, bool aResetSaveGamePath) {
-		if (aResetSaveGamePath) {
-			ResetSaveGamePath();
-		}
 		SaveGameDataManager.Write(SaveGamePath, aFileName, aData);
 	}
 
@@ -111,11 +101,6 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager> {
 		Write(IAP_STORE_FILE, DataIAPStore);
 	}
 
-	private void ResetSaveGamePath() {
-		m_SaveGamePath = Path.Combine(Application.persistentDataPath, GameManager.SAVEGAME_PATH);
-		Directory.CreateDirectory(m_SaveGamePath);
-	}
-
 	private static T Load<T>(string aFile) where T : new() {
 		string path = Path.Combine(Application.persistentDataPath, aFile);
 		if (File.Exists(path)) {
@@ -132,7 +117,6 @@ public class IglooSaveGameManager : MonoSingleton<IglooSaveGameManager> {
 	}
 
 	private static void Write(string aFile, object aData) {
-		Directory.CreateDirectory(Application.persistentDataPath);
 		File.WriteAllText(Path.Combine(Application.persistentDataPath, aFile), JsonConvert.SerializeObject(aData, Formatting.Indented));
 	}
 }

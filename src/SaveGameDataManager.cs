@@ -17,7 +17,6 @@ public static class SaveGameDataManager {
 
 	public class StorageFile {
 		public string FileName;
-		public string FullPath;
 	}
 
 	public class SaveGameData {
@@ -51,7 +50,7 @@ public static class SaveGameDataManager {
 			try {
 				SaveGameData data = JsonConvert.DeserializeObject<SaveGameData>(File.ReadAllText(path));
 				if (data != null) {
-					StorageFile file = new StorageFile { FileName = Path.GetFileNameWithoutExtension(path), FullPath = path };
+					StorageFile file = new StorageFile { FileName = Path.GetFileNameWithoutExtension(path) };
 					saves.Add(new SaveGameStruct { m_StorageFile = file, m_Data = data });
 				}
 			} catch (Exception e) {
