@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Analytics;
 using UnityEngine;
 
@@ -62,7 +61,7 @@ public class AmplitudeManager : MonoSingleton<AmplitudeManager> {
 	public void PlayerScore() {
 		object score = null;
 		if (MonoSingleton<GameManager>.IsInstantiated && GameManager.Instance.Game != null && GameManager.Instance.Game.ScoreSystem != null) {
-			foreach (CarcPlayer player in GameManager.Instance.GameInfo.PlayersBySlotIndex.Values.Cast<CarcPlayer>()) {
+			foreach (CarcPlayer player in GameManager.Instance.GameInfo.Players) {
 				if (player.IsMeReally()) {
 					score = GameManager.Instance.Game.ScoreSystem.GetPlayerTotalScore(player);
 				}
@@ -83,7 +82,7 @@ public class AmplitudeManager : MonoSingleton<AmplitudeManager> {
 		if (!MonoSingleton<GameManager>.IsInstantiated || GameManager.Instance.GameInfo == null) {
 			return 0;
 		}
-		return GameManager.Instance.GameInfo.PlayersBySlotIndex.Values.Cast<CarcPlayer>().Count();
+		return GameManager.Instance.GameInfo.PlayerCount;
 	}
 
 	/// <summary>

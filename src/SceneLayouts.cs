@@ -60,10 +60,6 @@ public static class SceneLayouts {
 			SetField(m, "m_BuildInfoConfig", config);
 			m.ForceReloadInfoData();
 		});
-		Persistent<SoundManager>(m => {
-			m.m_MusicSource = m.gameObject.AddComponent<AudioSource>();
-			m.m_SFXSource = m.gameObject.AddComponent<AudioSource>();
-		});
 		Persistent<TileManager>(m => m.m_RandomSeed = 0);
 		Persistent<AchievementManager>(m => {
 			m.m_Achievements = new List<AchievementData> {
