@@ -28,9 +28,6 @@ namespace allalor.screenmanager {
 				GenericEventManager.Instance.RemoveListener(EGlobalEvent.OnInternetError, LostConnection);
 				GenericEventManager.Instance.RemoveListener(EGlobalEvent.OnDisconnectedFromServerEvent, LostConnection);
 			}
-			if (MonoSingleton<ScreenManager>.IsInstantiated) {
-				ScreenManager.Instance.Forget(this);
-			}
 		}
 
 		/// <summary>

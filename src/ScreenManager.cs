@@ -88,10 +88,6 @@ namespace allalor.screenmanager {
 			}
 		}
 
-		public void Forget(BaseScreen aScreen) {
-			m_Screens.Remove(aScreen);
-		}
-
 		private void Prune() {
 			m_Screens.RemoveAll(s => s == null);
 		}
