@@ -113,10 +113,7 @@ public static class Program
 			Button button = screen.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == aName);
 			if (button != null)
 			{
-				if (button.interactable)
-				{
-					button.onClick.Invoke();
-				}
+				button.OnPointerClick(null);
 				return;
 			}
 		}

@@ -130,7 +130,7 @@ public static class TestWorld
 		return aRoot.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == aName);
 	}
 
-	/// <summary>Clicks the named active button under aRoot, as the input stand-in does, and runs a frame.</summary>
+	/// <summary>Clicks the named active button under aRoot through the pointer, as the input stand-in does, and runs a frame.</summary>
 	public static void Click(Component aRoot, string aName)
 	{
 		Button button = Button(aRoot, aName);
@@ -138,10 +138,7 @@ public static class TestWorld
 		{
 			throw new InvalidOperationException("no active button " + aName + " under " + aRoot.name);
 		}
-		if (button.interactable)
-		{
-			button.onClick.Invoke();
-		}
+		button.OnPointerClick(null);
 		Frames(1);
 	}
 

@@ -25,7 +25,6 @@ namespace UnityEngine.Host
 		public static event Action FrameHooks;
 		public static event Action ResetHooks;
 		/// <summary>Every message given to Debug.LogError since the last Reset.</summary>
-		public static List<string> Errors { get; } = new List<string>();
 		public static IEnumerable<GameObject> AllGameObjects => s_Objects.Where(g => !g.m_Destroyed).ToArray();
 
 		public static void PressKey(KeyCode key) => s_PendingKeys.Add(key);
@@ -100,7 +99,6 @@ namespace UnityEngine.Host
 				s_PendingKeys.Clear();
 				Time.ResetClock();
 				Application.QuitRequested = false;
-				Errors.Clear();
 			}
 			finally
 			{
@@ -496,7 +494,6 @@ namespace UnityEngine
 
 		public static void LogError(object message)
 		{
-			Engine.Errors.Add(Convert.ToString(message));
 			Console.Error.WriteLine("Error: " + message);
 		}
 
