@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: WWW over HttpClient, textures decoded with StbImageSharp, sprites, Network.player, camera, animator, canvas and audio state.
+// Stand-in for the Unity engine: WWW over HttpClient, textures decoded with StbImageSharp (their size), sprites, Network.player, camera, animator, canvas and audio state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,65 +75,26 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 	}
 
-	/// <summary>RGBA pixels, row 0 at the bottom as the engine stores them.</summary>
+	/// <summary>A decoded image's size; nothing is drawn, so the pixels are not kept.</summary>
 	public sealed class Texture2D : Texture
 	{
-		byte[] m_Pixels;
-		int m_Width, m_Height;
-
-		public Texture2D(int width, int height) => Resize(width, height);
-		public override int width { get => m_Width; set { Resize(value, m_Height); } }
-		public override int height { get => m_Height; set { Resize(m_Width, value); } }
-
-		public bool Resize(int width, int height)
+		public Texture2D(int width, int height)
 		{
-			m_Width = Math.Max(0, width);
-			m_Height = Math.Max(0, height);
-			m_Pixels = new byte[m_Width * m_Height * 4];
-			return true;
+			this.width = width;
+			this.height = height;
 		}
 
-		/// <summary>Replaces size and pixels with a PNG or JPEG image; false when the data is neither.</summary>
-		public bool LoadImage(byte[] data) => Load(data, true);
-
-		bool Load(byte[] data, bool pngOrJpegOnly)
-		{
-			if (data == null || data.Length < 4) return false;
-			bool png = data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G', jpg = data[0] == 0xFF && data[1] == 0xD8;
-			if (pngOrJpegOnly && !png && !jpg) return false;
-			ImageResult img;
-			try { img = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha); }
-			catch (Exception) { return false; }
-			if (img == null) return false;
-			Resize(img.Width, img.Height);
-			int row = img.Width * 4;
-			for (int y = 0; y < img.Height; y++) Buffer.BlockCopy(img.Data, (img.Height - 1 - y) * row, m_Pixels, y * row, row);
-			return true;
-		}
-
+		/// <summary>The image the data decodes to (with pngOrJpegOnly, only PNG or JPEG); null when it does not decode.</summary>
 		internal static Texture2D Decode(byte[] data, bool pngOrJpegOnly)
 		{
-			var t = new Texture2D(0, 0);
-			return t.Load(data, pngOrJpegOnly) ? t : null;
+			if (data == null || data.Length < 4) return null;
+			bool png = data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G', jpg = data[0] == 0xFF && data[1] == 0xD8;
+			if (pngOrJpegOnly && !png && !jpg) return null;
+			ImageResult img;
+			try { img = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha); }
+			catch (Exception) { return null; }
+			return img == null ? null : new Texture2D(img.Width, img.Height);
 		}
-
-		public Color GetPixel(int x, int y)
-		{
-			if (m_Width == 0 || m_Height == 0) return Color.clear;
-			int i = (Math.Max(0, Math.Min(y, m_Height - 1)) * m_Width + Math.Max(0, Math.Min(x, m_Width - 1))) * 4;
-			return new Color(m_Pixels[i] / 255f, m_Pixels[i + 1] / 255f, m_Pixels[i + 2] / 255f, m_Pixels[i + 3] / 255f);
-		}
-
-		public void SetPixel(int x, int y, Color c)
-		{
-			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-			int i = (y * m_Width + x) * 4;
-			m_Pixels[i] = ToByte(c.r); m_Pixels[i + 1] = ToByte(c.g); m_Pixels[i + 2] = ToByte(c.b); m_Pixels[i + 3] = ToByte(c.a);
-		}
-
-		static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-		public byte[] GetRawTextureData() => (byte[])m_Pixels.Clone();
-		public void Apply() { }
 	}
 
 	public sealed class Sprite : Object
