@@ -10,14 +10,6 @@ namespace Analytics {
 			Name = aName;
 			Properties = aProperties;
 		}
-
-		public override string ToString() {
-			List<string> parts = new List<string>();
-			foreach (KeyValuePair<string, object> pair in Properties) {
-				parts.Add(pair.Key + "=" + pair.Value);
-			}
-			return Name + " {" + string.Join(", ", parts) + "}";
-		}
 	}
 
 	public static class AnalyticsService {
@@ -25,20 +17,16 @@ namespace Analytics {
 
 		/// <summary>A copy of the events recorded so far, oldest first.</summary>
 		public static List<AnalyticsEvent> Events {
-			get { lock (s_Events) { return new List<AnalyticsEvent>(s_Events); } }
+			get { return new List<AnalyticsEvent>(s_Events); }
 		}
 
 		public static void LogEvent(string aName, IDictionary<string, object> aProperties) {
 			Dictionary<string, object> properties = aProperties != null ? new Dictionary<string, object>(aProperties) : new Dictionary<string, object>();
-			lock (s_Events) {
-				s_Events.Add(new AnalyticsEvent(aName, properties));
-			}
+			s_Events.Add(new AnalyticsEvent(aName, properties));
 		}
 
 		public static void Clear() {
-			lock (s_Events) {
-				s_Events.Clear();
-			}
+			s_Events.Clear();
 		}
 	}
 }
