@@ -6,24 +6,21 @@ using UnityEngine.Host;
 
 public class LTDescr
 {
-	static int s_Ids;
 	internal GameObject m_Target;
 	internal int m_Kind;
 	internal Vector3 m_From, m_To;
-	internal float m_Duration, m_Delay, m_Elapsed;
+	internal float m_Duration, m_Elapsed;
 	internal bool m_Begun, m_Cancelled;
 	internal AnimationCurve m_Ease;
 	internal Action m_OnComplete;
 
-	public int id { get; } = ++s_Ids;
 	public LTDescr setEase(AnimationCurve easeCurve) { m_Ease = easeCurve; return this; }
 	public LTDescr setOnComplete(Action onComplete) { m_OnComplete = onComplete; return this; }
-	public LTDescr setDelay(float delay) { m_Delay = delay; return this; }
 }
 
 public static class LeanTween
 {
-	const int Delay = 0, Move = 1, MoveLocal = 2, Scale = 3;
+	const int Delay = 0, Move = 1, Scale = 2;
 	static readonly List<LTDescr> s_Tweens = new List<LTDescr>();
 
 	static LeanTween()
@@ -33,16 +30,8 @@ public static class LeanTween
 	}
 
 	public static LTDescr delayedCall(float delayTime, Action callback) => Add(null, Delay, Vector3.zero, delayTime).setOnComplete(callback);
-	public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback) => Add(gameObject, Delay, Vector3.zero, delayTime).setOnComplete(callback);
 	public static LTDescr move(GameObject gameObject, Vector3 to, float time) => Add(gameObject, Move, to, time);
-	public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time) => Add(gameObject, MoveLocal, to, time);
 	public static LTDescr scale(GameObject gameObject, Vector3 to, float time) => Add(gameObject, Scale, to, time);
-	public static bool isTweening(GameObject gameObject) => s_Tweens.Exists(t => ReferenceEquals(t.m_Target, gameObject));
-
-	public static void cancel(GameObject gameObject)
-	{
-		foreach (var t in s_Tweens.FindAll(t => ReferenceEquals(t.m_Target, gameObject))) Remove(t);
-	}
 
 	public static void cancelAll()
 	{
@@ -65,14 +54,13 @@ public static class LeanTween
 	static Vector3 Get(LTDescr t)
 	{
 		var tr = t.m_Target.transform;
-		return t.m_Kind == Move ? tr.position : t.m_Kind == MoveLocal ? tr.localPosition : tr.localScale;
+		return t.m_Kind == Move ? tr.position : tr.localScale;
 	}
 
 	static void Set(LTDescr t, Vector3 v)
 	{
 		var tr = t.m_Target.transform;
 		if (t.m_Kind == Move) tr.position = v;
-		else if (t.m_Kind == MoveLocal) tr.localPosition = v;
 		else tr.localScale = v;
 	}
 
@@ -83,10 +71,9 @@ public static class LeanTween
 			if (t.m_Cancelled) continue;
 			if (t.m_Kind != Delay && !t.m_Target) { Remove(t); continue; }
 			t.m_Elapsed += Time.deltaTime;
-			if (t.m_Elapsed < t.m_Delay) continue;
 			if (!t.m_Begun && t.m_Kind != Delay) t.m_From = Get(t);
 			t.m_Begun = true;
-			float r = t.m_Duration > 0f ? Mathf.Clamp01((t.m_Elapsed - t.m_Delay) / t.m_Duration) : 1f;
+			float r = t.m_Duration > 0f ? Mathf.Clamp01(t.m_Elapsed / t.m_Duration) : 1f;
 			if (t.m_Kind != Delay) Set(t, Vector3.LerpUnclamped(t.m_From, t.m_To, t.m_Ease != null ? t.m_Ease.Evaluate(r) : r));
 			if (r < 1f) continue;
 			Remove(t);
