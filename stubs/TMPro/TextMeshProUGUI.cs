@@ -8,8 +8,6 @@ namespace TMPro
 		string m_Text = "";
 		public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
 		public float fontSize { get; set; } = 36f;
-		public bool enableAutoSizing { get; set; }
-		public bool richText { get; set; } = true;
 		public void SetText(string text) => this.text = text;
 	}
 }

@@ -132,9 +132,6 @@ namespace UnityEngine
 	public sealed class Camera : Behaviour
 	{
 		public static Camera main => Engine.Find(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
-		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
 		public float depth { get; set; }
 	}
 
@@ -148,28 +145,16 @@ namespace UnityEngine
 		public bool GetBool(string name) => Get(name) != 0f;
 		public void SetTrigger(string name) => m_Params[name] = 1f;
 		public void ResetTrigger(string name) => m_Params[name] = 0f;
-		public void SetInteger(string name, int value) => m_Params[name] = value;
-		public int GetInteger(string name) => (int)Get(name);
-		public void SetFloat(string name, float value) => m_Params[name] = value;
-		public float GetFloat(string name) => Get(name);
 	}
 
 	public sealed class MaterialPropertyBlock
 	{
-		readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
-		public void Clear() => m_Values.Clear();
-		public void SetColor(string name, Color value) => m_Values[name] = value;
-		public Color GetColor(string name) { object v; return m_Values.TryGetValue(name, out v) && v is Color c ? c : Color.clear; }
-		public void SetFloat(string name, float value) => m_Values[name] = value;
-		public float GetFloat(string name) { object v; return m_Values.TryGetValue(name, out v) && v is float f ? f : 0f; }
 	}
 
 	[RequireComponent(typeof(RectTransform))]
 	public sealed class Canvas : Behaviour
 	{
 		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
-		public float scaleFactor { get; set; } = 1f;
 	}
 
 	public sealed class AudioClip : Object
@@ -195,8 +180,6 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
-		public bool mute { get; set; }
 
 		public void Play()
 		{

@@ -25,7 +25,6 @@ namespace UnityEngine.Host
 		public static event Action FrameHooks;
 		public static event Action ResetHooks;
 		/// <summary>Every message given to Debug.LogError since the last Reset.</summary>
-		public static IEnumerable<GameObject> AllGameObjects => s_Objects.Where(g => !g.m_Destroyed).ToArray();
 
 		public static void PressKey(KeyCode key) => s_PendingKeys.Add(key);
 
@@ -451,10 +450,8 @@ namespace UnityEngine
 		public static float time => (float)s_Time;
 		internal static double timeAsDouble => s_Time;
 		public static float unscaledTime => (float)s_Unscaled;
-		public static float realtimeSinceStartup => (float)s_Unscaled;
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		internal static void Advance(float dt)
 		{
@@ -477,11 +474,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static bool GetKeyDown(KeyCode key) => Engine.s_Keys.Contains(key);
-		public static bool GetKey(KeyCode key) => Engine.s_Keys.Contains(key);
-		public static bool anyKeyDown => Engine.s_Keys.Count > 0;
-		public static bool anyKey => Engine.s_Keys.Count > 0;
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static int touchCount => 0;
 	}
 
 	public static class Debug
@@ -497,7 +490,6 @@ namespace UnityEngine
 			Console.Error.WriteLine("Error: " + message);
 		}
 
-		public static void LogException(Exception exception) => LogError(exception);
 	}
 
 	public static class Application

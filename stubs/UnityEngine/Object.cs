@@ -43,7 +43,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) => Engine.QueueDestroy(obj, 0f);
 		public static void Destroy(Object obj, float t) => Engine.QueueDestroy(obj, t);
-		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -189,8 +188,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Host == this) routine.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in m_Routines.Where(c => c.m_Routine == routine).ToList()) c.Stop(); }
 		public void StopAllCoroutines() { foreach (var c in m_Routines.ToList()) c.Stop(); }
 	}
 
@@ -206,8 +203,6 @@ namespace UnityEngine
 
 		public Transform parent { get => m_Parent; set => SetParent(value); }
 		public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
-		public int childCount => m_Children.Count;
-		public Transform GetChild(int index) => m_Children[index];
 
 		public Transform Find(string path)
 		{
@@ -231,7 +226,6 @@ namespace UnityEngine
 			Engine.Refresh(m_GameObject);
 		}
 
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
 		public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
 
@@ -242,12 +236,6 @@ namespace UnityEngine
 		}
 
 		public Quaternion rotation { get => m_Rotation; set => m_Rotation = value; }
-
-		public Quaternion localRotation
-		{
-			get => m_Parent == null ? m_Rotation : Quaternion.Inverse(m_Parent.m_Rotation) * m_Rotation;
-			set => m_Rotation = m_Parent == null ? value : m_Parent.m_Rotation * value;
-		}
 
 		public Vector3 eulerAngles { get => m_Rotation.eulerAngles; set => m_Rotation = Quaternion.Euler(value); }
 		public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }

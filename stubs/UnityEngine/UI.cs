@@ -65,23 +65,17 @@ namespace UnityEngine.UI
 	{
 		Color m_Color = Color.white;
 		public virtual Color color { get => m_Color; set => m_Color = value; }
-		public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform => transform as RectTransform;
 		public Canvas canvas => GetComponentInParent<Canvas>();
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
 	}
 
 	public class Image : MaskableGraphic
 	{
-		float m_FillAmount = 1f;
 		public Sprite sprite { get; set; }
-		public bool preserveAspect { get; set; }
-		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-		public void SetNativeSize() { if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size; }
 	}
 
 	public interface ILayoutElement
@@ -104,7 +98,6 @@ namespace UnityEngine.UI
 		public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
 		public int fontSize { get; set; } = 14;
 		public float lineSpacing { get; set; } = 1f;
-		public bool supportRichText { get; set; } = true;
 		public virtual float minWidth => 0f;
 		public virtual float preferredWidth => m_Text.Split('\n').Max(l => l.Length) * fontSize * 0.5f;
 		public virtual float flexibleWidth => -1f;
@@ -158,12 +151,6 @@ namespace UnityEngine.UI
 				m_Value = v;
 				onValueChanged.Invoke(v);
 			}
-		}
-
-		public float normalizedValue
-		{
-			get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value);
-			set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
 		}
 	}
 
