@@ -28,10 +28,9 @@ public class ResultScreen : BaseScreen {
 	public IEnumerator Initialize(Action aOnDone) {
 		GameManager manager = MonoSingleton<GameManager>.Instance;
 		List<CarcPlayer> players = manager.GameInfo.Players;
-		ScoreSystem scores = manager.Game != null ? manager.Game.ScoreSystem : null;
 		int[] totals = new int[players.Count];
 		for (int i = 0; i < players.Count; ++i) {
-			totals[i] = scores != null ? scores.GetPlayerTotalScore(players[i]) : players[i].Score;
+			totals[i] = players[i].Score;
 			TextMeshProUGUI points;
 			ScreenLayouts.BuildScoreRow(m_Rows, players[i], out points);
 			points.text = "0";

@@ -3,35 +3,29 @@ using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
-/// Each player's total, starting from the score the player brings (a resumed game's).
+/// The players' totals, kept on each player (a resumed game's score carries on).
 /// </summary>
 public class ScoreSystem
 {
-	private readonly Dictionary<CarcPlayer, int> m_Totals = new Dictionary<CarcPlayer, int>();
+	private readonly List<CarcPlayer> m_Players;
 
 	public event Action<CarcPlayer, int> OnScoreChanged;
 
 	public ScoreSystem(List<CarcPlayer> aPlayers)
 	{
-		foreach (CarcPlayer player in aPlayers)
-			m_Totals[player] = player.Score;
+		m_Players = new List<CarcPlayer>(aPlayers);
 	}
 
 	public void AddPoints(CarcPlayer aPlayer, int aPoints)
 	{
-		int total;
-		m_Totals.TryGetValue(aPlayer, out total);
-		total += aPoints;
-		m_Totals[aPlayer] = total;
-		aPlayer.Score = total;
+		aPlayer.Score += aPoints;
 		if (OnScoreChanged != null)
-			OnScoreChanged(aPlayer, total);
+			OnScoreChanged(aPlayer, aPlayer.Score);
 	}
 
 	public int GetPlayerTotalScore(CarcPlayer aPlayer)
 	{
-		int total;
-		return m_Totals.TryGetValue(aPlayer, out total) ? total : 0;
+		return m_Players.Contains(aPlayer) ? aPlayer.Score : 0;
 	}
 
 	/// <summary>
@@ -39,15 +33,15 @@ public class ScoreSystem
 	/// </summary>
 	public List<CarcPlayer> GetWinners()
 	{
-		if (m_Totals.Count == 0)
+		if (m_Players.Count == 0)
 			return new List<CarcPlayer>();
-		int best = m_Totals.Values.Max();
-		return m_Totals.Where(t => t.Value == best).Select(t => t.Key).ToList();
+		int best = m_Players.Max(p => p.Score);
+		return m_Players.FindAll(p => p.Score == best);
 	}
 
 	public void Dispose()
 	{
-		m_Totals.Clear();
+		m_Players.Clear();
 		OnScoreChanged = null;
 	}
 }
