@@ -106,9 +106,7 @@ public class GameFlow
 		game.ClearRegionToAnimClose();
 		foreach (Region region in closed)
 		{
-			int points = region.GetPoints();
-			foreach (CarcPlayer owner in region.GetRegionOwners())
-				game.ScoreSystem.AddPoints(owner, points);
+			ScoreRegion(game, region);
 			foreach (MeepleData meeple in region.Meeples.FindAll(m => m.IsOnBoard))
 				game.AddRegionToAnimClose(meeple, region);
 		}
@@ -135,16 +133,25 @@ public class GameFlow
 			List<MeepleData> meeples = region.Meeples.FindAll(m => m.IsOnBoard);
 			if (meeples.Count == 0)
 				continue;
-			int points = region.GetPoints();
-			foreach (CarcPlayer owner in region.GetRegionOwners())
-				game.ScoreSystem.AddPoints(owner, points);
+			ScoreRegion(game, region);
 			meeples.ForEach(m => ReturnMeeple(aManager, m));
 		}
 		Phase = EGamePhase.Over;
-		MonoSingleton<IglooSaveGameManager>.Instance.SaveGamePlayed(game.ScoreSystem.GetWinners().Exists(p => p.IsMeReally()));
+		List<CarcPlayer> winners = game.ScoreSystem.GetWinners();
+		MonoSingleton<IglooSaveGameManager>.Instance.SaveGamePlayed(winners.Exists(p => p.IsMeReally()));
 		if (MonoSingleton<AchievementManager>.Instance != null)
-			MonoSingleton<AchievementManager>.Instance.OnGameEnded(aInfo.Players, game.ScoreSystem.GetWinners());
+			MonoSingleton<AchievementManager>.Instance.OnGameEnded(aInfo.Players, winners);
 		game.StartEndOfGameSequence();
+	}
+
+	/// <summary>
+	/// The region's points go to each of its owners.
+	/// </summary>
+	private static void ScoreRegion(GameInstance aGame, Region aRegion)
+	{
+		int points = aRegion.GetPoints();
+		foreach (CarcPlayer owner in aRegion.GetRegionOwners())
+			aGame.ScoreSystem.AddPoints(owner, points);
 	}
 
 	private static void ReturnMeeple(GameManager aManager, MeepleData aMeeple)
