@@ -38,7 +38,7 @@ public class PlayerAvatar : MonoBehaviour {
 			m_Listening = true;
 			MonoSingleton<GenericEventManager>.Instance.AddListener<int>(EGlobalEvent.OnAvatarSpriteLoaded, OnAvatarSpriteLoaded);
 		}
-		if (aRequest && MonoSingleton<AvatarSpriteManager>.Instance.GetAvatarSpriteByWWWId(m_WWWId) == null) {
+		if (aRequest) {
 			MonoSingleton<AvatarSpriteManager>.Instance.RequestAvatarByWWWId(m_WWWId, false);
 		}
 	}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using allalor.screenmanager;
 using Frima.Igloo.Sound;
 using NodeEditorFramework;
@@ -43,11 +42,11 @@ public static class SceneLayouts {
 			};
 		});
 		Persistent<ConnectionManager>(m => {
-			SetField(m, "m_PingURL", PingURL);
-			SetField(m, "m_PingDelay", 5f);
-			SetField(m, "m_PingEnabled", true);
-			SetField(m, "m_WarnOnlyOneTime", true);
-			SetField(m, "m_WarnOnReconnect", false);
+			ScreenLayouts.SetField(m, "m_PingURL", PingURL);
+			ScreenLayouts.SetField(m, "m_PingDelay", 5f);
+			ScreenLayouts.SetField(m, "m_PingEnabled", true);
+			ScreenLayouts.SetField(m, "m_WarnOnlyOneTime", true);
+			ScreenLayouts.SetField(m, "m_WarnOnReconnect", false);
 		});
 		Persistent<AvatarSpriteManager>(m => {
 			m.m_DefaultAvatarSprite = ScreenLayouts.MakeSprite("DefaultAvatar", 64);
@@ -56,8 +55,8 @@ public static class SceneLayouts {
 		});
 		Persistent<BuildInfoManager>(m => {
 			BuildInfoConfig config = ScriptableObject.CreateInstance<BuildInfoConfig>();
-			SetField(config, "m_BuildJsonFile", new TextAsset("{\"build_number\":1,\"next_milestone\":\"INTERNAL\",\"revision\":0,\"version\":\"" + BuildVersion + "\"}"));
-			SetField(m, "m_BuildInfoConfig", config);
+			ScreenLayouts.SetField(config, "m_BuildJsonFile", new TextAsset("{\"build_number\":1,\"next_milestone\":\"INTERNAL\",\"revision\":0,\"version\":\"" + BuildVersion + "\"}"));
+			ScreenLayouts.SetField(m, "m_BuildInfoConfig", config);
 			m.ForceReloadInfoData();
 		});
 		Persistent<TileManager>(m => m.m_RandomSeed = 0);
@@ -192,19 +191,5 @@ public static class SceneLayouts {
 		Object.DontDestroyOnLoad(go);
 		go.SetActive(true);
 		return manager;
-	}
-
-	/// <summary>
-	/// Sets a private inspector field, as the inspector does.
-	/// </summary>
-	private static void SetField(object aTarget, string aField, object aValue) {
-		for (Type t = aTarget.GetType(); t != null; t = t.BaseType) {
-			FieldInfo field = t.GetField(aField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null) {
-				field.SetValue(aTarget, aValue);
-				return;
-			}
-		}
-		Debug.LogWarning("SceneLayouts::SetField " + aTarget.GetType().Name + " has no field " + aField);
 	}
 }
