@@ -27,7 +27,6 @@ public class BoardState
 	public int TileCount => m_Placements.Count;
 
 
-	public List<MeepleData> Meeples => m_Meeples;
 
 	public PlacedTile GetTile(int aX, int aY)
 	{

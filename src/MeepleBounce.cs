@@ -9,8 +9,6 @@ public class MeepleBounce : MonoBehaviour
 
 	public Animator m_Animator;
 
-	public bool IsBouncing { get; private set; }
-
 	private void Awake()
 	{
 		if (m_Animator == null)
@@ -19,7 +17,6 @@ public class MeepleBounce : MonoBehaviour
 
 	public void SetBounce(bool aBounce)
 	{
-		IsBouncing = aBounce;
 		if (m_Animator != null)
 			m_Animator.SetBool(BOUNCE_PARAMETER, aBounce);
 	}

@@ -24,7 +24,6 @@ public class Region
 
 	public bool ViewerActive { get; private set; }
 	public Color ViewerColor { get; private set; }
-	public int ViewerRefreshCount { get; private set; }
 	/// <summary>Every value SpawnPointFX showed, in order.</summary>
 	public readonly List<int> ShownPoints = new List<int>();
 
@@ -135,7 +134,6 @@ public class Region
 			color = new Color(owners.Average(o => o.PlayerColor.r), owners.Average(o => o.PlayerColor.g), owners.Average(o => o.PlayerColor.b), 1f);
 		}
 		ViewerColor = color;
-		ViewerRefreshCount++;
 	}
 
 	/// <summary>
