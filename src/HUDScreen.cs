@@ -67,15 +67,12 @@ public class HUDScreen : BaseScreen {
 	}
 
 	/// <summary>
-	/// No turn and no thinking robot any more; each panel shows its final total.
+	/// No turn and no thinking robot any more; the panels already show the final totals.
 	/// </summary>
 	public void SetupHUDForEndOfGame() {
 		foreach (HUDPlayer panel in m_Panels) {
 			panel.SetCurrentPlayer(false);
 			panel.SetActiveAIThinking(false);
-			if (m_ScoreSystem != null) {
-				panel.SetPoints(m_ScoreSystem.GetPlayerTotalScore(panel.Player));
-			}
 		}
 	}
 

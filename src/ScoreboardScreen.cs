@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using System.Linq;
 using allalor.screenmanager;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The final scoreboard: a row per player, highest total first, with name and total. Continue
+/// The final scoreboard: a row per player in the order given (highest total first), with name and total. Continue
 /// leaves the game for the main menu.
 /// </summary>
 public class ScoreboardScreen : BaseScreen {
@@ -25,12 +24,7 @@ public class ScoreboardScreen : BaseScreen {
 	}
 
 	public void Initialize(List<CarcPlayer> aPlayers, ScoreSystem aScoreSystem) {
-		foreach (Transform row in m_Rows) {
-			Destroy(row.gameObject);
-		}
-		m_Players.Clear();
-		m_Totals.Clear();
-		foreach (CarcPlayer player in aPlayers.OrderByDescending(p => aScoreSystem.GetPlayerTotalScore(p))) {
+		foreach (CarcPlayer player in aPlayers) {
 			TextMeshProUGUI total;
 			ScreenLayouts.BuildScoreRow(m_Rows, player, out total);
 			total.text = aScoreSystem.GetPlayerTotalScore(player).ToString();
