@@ -123,15 +123,6 @@ public class Board : MonoBehaviour
 		return meeple;
 	}
 
-	/// <summary>
-	/// Same, on the region's first part.
-	/// </summary>
-	public MeepleData PlaceMeeple(CarcPlayer aPlayer, Region aRegion, EMeepleType aType)
-	{
-		RegionPart part = aRegion.Root.Parts[0];
-		return PlaceMeeple(aPlayer, part.X, part.Y, part.Feature, aType);
-	}
-
 	private void AttachMeeple(Region aRegion, MeepleData aMeeple)
 	{
 		m_BoardState.AddMeeple(aRegion, aMeeple);

@@ -31,10 +31,7 @@ public class ResultScreen : BaseScreen {
 		int[] totals = new int[players.Count];
 		for (int i = 0; i < players.Count; ++i) {
 			totals[i] = players[i].Score;
-			TextMeshProUGUI points;
-			ScreenLayouts.BuildScoreRow(m_Rows, players[i], out points);
-			points.text = "0";
-			m_Points.Add(points);
+			m_Points.Add(ScreenLayouts.BuildScoreRow(m_Rows, players[i]));
 		}
 		for (int frame = 1; frame <= COUNT_FRAMES; ++frame) {
 			yield return null;

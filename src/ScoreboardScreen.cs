@@ -25,8 +25,7 @@ public class ScoreboardScreen : BaseScreen {
 
 	public void Initialize(List<CarcPlayer> aPlayers, ScoreSystem aScoreSystem) {
 		foreach (CarcPlayer player in aPlayers) {
-			TextMeshProUGUI total;
-			ScreenLayouts.BuildScoreRow(m_Rows, player, out total);
+			TextMeshProUGUI total = ScreenLayouts.BuildScoreRow(m_Rows, player);
 			total.text = aScoreSystem.GetPlayerTotalScore(player).ToString();
 			m_Players.Add(player);
 			m_Totals.Add(total);

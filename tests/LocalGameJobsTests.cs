@@ -45,6 +45,13 @@ public class LocalGameJobsTests
 
 	static string Reason() { return AnalyticsService.Events.Single(e => e.Name == "match_stop").Properties["reason"].ToString(); }
 
+	/// <summary>A meeple of aPlayer on the region's first part.</summary>
+	static MeepleData Put(CarcPlayer aPlayer, Region aRegion, EMeepleType aType)
+	{
+		RegionPart part = aRegion.Root.Parts[0];
+		return Game.Board.PlaceMeeple(aPlayer, part.X, part.Y, part.Feature, aType);
+	}
+
 	static Region Root(ERegionType aType) { return Game.Board.BoardState.GetAllRootRegions().First(r => r.Type == aType); }
 
 	[Fact]
@@ -197,9 +204,9 @@ public class LocalGameJobsTests
 		CarcPlayer ann = Info.Players[0], bob = Info.Players[1];
 		Region city = Root(ERegionType.City);
 		MeepleData[] meeples = {
-			Game.Board.PlaceMeeple(ann, city, EMeepleType.Follower),
-			Game.Board.PlaceMeeple(ann, Root(ERegionType.Field), EMeepleType.Follower),
-			Game.Board.PlaceMeeple(bob, Root(ERegionType.Road), EMeepleType.Follower) };
+			Put(ann, city, EMeepleType.Follower),
+			Put(ann, Root(ERegionType.Field), EMeepleType.Follower),
+			Put(bob, Root(ERegionType.Road), EMeepleType.Follower) };
 		int free = GameManager.Instance.PoolCreatorGame.FreeCount(Board.MEEPLE_OBJECT);
 		GameObject first = meeples[0].MeepleObject;
 		Game.ClearRegionToAnimClose();
@@ -234,7 +241,7 @@ public class LocalGameJobsTests
 		WaitTurn(0);
 		IglooSaveGameManager.Instance.DataSettings.m_FullInGameAnim = false;
 		Region road = Root(ERegionType.Road);
-		MeepleData meeple = Game.Board.PlaceMeeple(Info.Players[1], road, EMeepleType.Follower);
+		MeepleData meeple = Put(Info.Players[1], road, EMeepleType.Follower);
 		bool done = false;
 		Game.ShowMeepleNScoreFX(meeple, road, () => done = true);
 		Assert.True(done);
@@ -249,7 +256,7 @@ public class LocalGameJobsTests
 		Start(1);
 		WaitTurn(0);
 		Region field = Root(ERegionType.Field), city = Root(ERegionType.City);
-		Game.Board.PlaceMeeple(Info.Players[0], field, EMeepleType.Follower);
+		Put(Info.Players[0], field, EMeepleType.Follower);
 		Game.RegionViewerActive = true;
 		Game.RefreshRegionViewer();
 		Assert.True(field.ViewerActive);
@@ -294,7 +301,7 @@ public class LocalGameJobsTests
 		Assert.Equal(new[] { EMeepleType.Follower, EMeepleType.BigFollower, EMeepleType.Builder, EMeepleType.Pig },
 			panel.m_PlayerMeepleInventory.m_List.Where(m => m.m_MeepleObj.activeSelf).Select(m => m.m_Type).OrderBy(t => t));
 		Assert.Equal("10", panel.MeepleNumberTxt.text);
-		Game.Board.PlaceMeeple(ann, Root(ERegionType.City), EMeepleType.Follower);
+		Put(ann, Root(ERegionType.City), EMeepleType.Follower);
 		Assert.Equal("9", panel.MeepleNumberTxt.text);
 		Assert.Equal("6", panel.m_PlayerMeepleInventory.m_List.First(m => m.m_Type == EMeepleType.Follower).m_Text.text);
 		panel.MeepleAnimator.ResetTrigger("ShineTrigger");
