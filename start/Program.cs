@@ -80,7 +80,7 @@ public static class Program
 				{
 					text.Append("  <").Append(button.name).Append(">").Append(button.interactable ? "" : " (disabled)").Append("\n");
 				}
-				else if (label != null && !string.IsNullOrEmpty(label.text) && label.text != (label.GetComponentInParentButton() ?? (Component)label).name)
+				else if (label != null && !string.IsNullOrEmpty(label.text) && label.text != (label.GetComponentInParent<Button>() ?? (Component)label).name)
 				{
 					text.Append("  ").Append(label.text).Append("\n");
 				}
@@ -91,19 +91,6 @@ public static class Program
 			text.Append("[Cheats]\n  ").Append(cheats.Content.Trim()).Append("\n");
 		}
 		return text.ToString();
-	}
-
-	static Button GetComponentInParentButton(this Component aPart)
-	{
-		for (Transform t = aPart.transform.parent; t != null; t = t.parent)
-		{
-			Button button = t.GetComponent<Button>();
-			if (button != null)
-			{
-				return button;
-			}
-		}
-		return null;
 	}
 
 	static void Type(string aName)
