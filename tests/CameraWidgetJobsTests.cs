@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Host;
@@ -22,11 +21,6 @@ public class CameraWidgetJobsTests
 		aSetup?.Invoke(c);
 		go.SetActive(true);
 		return c;
-	}
-
-	static void Set(object aTarget, string aField, object aValue)
-	{
-		aTarget.GetType().GetField(aField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(aTarget, aValue);
 	}
 
 	static CameraController Camera()
@@ -253,7 +247,7 @@ public class CameraWidgetJobsTests
 		Engine.Reset();
 		Slider slider = Make<Slider>("Slider");
 		Animator animator = Make<Animator>("SliderAnimator");
-		SliderToggleButton toggle = Make<SliderToggleButton>("Toggle", t => { t.m_Slider = slider; Set(t, "mSliderAnimator", animator); });
+		SliderToggleButton toggle = Make<SliderToggleButton>("Toggle", t => { t.m_Slider = slider; ScreenLayouts.SetField(t, "mSliderAnimator", animator); });
 		toggle.ChangeSliderValue();
 		Assert.Equal(1f, slider.value);
 		toggle.ChangeSliderValue();
@@ -281,9 +275,9 @@ public class CameraWidgetJobsTests
 		TMPro.TextMeshProUGUI body = Make<TMPro.TextMeshProUGUI>("Body");
 		LastChatMessage message = Make<LastChatMessage>("LastChatMessage", m =>
 		{
-			Set(m, "m_MessageBody", body);
-			Set(m, "m_Panel", m.gameObject.AddComponent<PanelController>());
-			Set(m, "m_DelayInSeconds", 5f);
+			ScreenLayouts.SetField(m, "m_MessageBody", body);
+			ScreenLayouts.SetField(m, "m_Panel", m.gameObject.AddComponent<PanelController>());
+			ScreenLayouts.SetField(m, "m_DelayInSeconds", 5f);
 		});
 		message.gameObject.SetActive(false);
 		message.SetText("hello");
@@ -310,9 +304,9 @@ public class CameraWidgetJobsTests
 		button.localPosition = new Vector3(1f, 2f, 3f);
 		TutorialBlockerParenting parenting = Make<TutorialBlockerParenting>("Blocking", p =>
 		{
-			Set(p, "m_TutorialBlocker", blocker.gameObject);
-			Set(p, "m_TutorialParent", tutorial.gameObject);
-			Set(p, "m_LayerZ", -10f);
+			ScreenLayouts.SetField(p, "m_TutorialBlocker", blocker.gameObject);
+			ScreenLayouts.SetField(p, "m_TutorialParent", tutorial.gameObject);
+			ScreenLayouts.SetField(p, "m_LayerZ", -10f);
 		});
 		parenting.AddDisplayedElement(button.gameObject, parent.gameObject);
 		parenting.EnableTutorial();

@@ -132,8 +132,7 @@ public class LocalGameJobsTests
 		Start(2);
 		WaitTurn(0);
 		Player me = OnlineServer.Current.AddAccount("me", "pw");
-		NordadexManager.Instance.DowManager.Login("me", "pw", null);
-		W.Until(() => NordadexManager.Instance.DowManager.GetMyPlayer() != null);
+		W.LogIn("me", "pw");
 		Info.Players[0].WWWPlayerID = me.w_w_w_id;
 		int[] points = { aAnn, aAI1, aAI2 };
 		for (int i = 0; i < 3; i++)

@@ -23,8 +23,7 @@ public class MainMenuJobsTests
 
 	static void LogIn()
 	{
-		NordadexManager.Instance.DowManager.Login(LoginPopup.AccountName, LoginPopup.AccountPassword, null);
-		W.Until(() => NordadexManager.Instance.UserConnected);
+		W.LogIn(LoginPopup.AccountName, LoginPopup.AccountPassword);
 	}
 
 	static void ClickLogin()

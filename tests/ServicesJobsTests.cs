@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using allalor.screenmanager;
 using Allalor.Igloo.CheatManager;
@@ -19,11 +18,6 @@ using Xunit;
 
 public class ServicesJobsTests
 {
-	static void Set(object aTarget, string aField, object aValue)
-	{
-		aTarget.GetType().GetField(aField, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(aTarget, aValue);
-	}
-
 	static List<object> Listen(EGlobalEvent aEvent)
 	{
 		List<object> heard = new List<object>();
@@ -39,8 +33,7 @@ public class ServicesJobsTests
 	static Player LogIn()
 	{
 		Player me = OnlineServer.Current.AddAccount("me", "pw");
-		NordadexManager.Instance.DowManager.Login("me", "pw", null);
-		TestWorld.Until(() => NordadexManager.Instance.UserConnected);
+		TestWorld.LogIn("me", "pw");
 		return me;
 	}
 
@@ -100,7 +93,7 @@ public class ServicesJobsTests
 	{
 		TestWorld.Boot();
 		ConnectionManager connection = ConnectionManager.Instance;
-		Set(connection, "m_WarnOnReconnect", true);
+		ScreenLayouts.SetField(connection, "m_WarnOnReconnect", true);
 		List<object> errors = Listen(EGlobalEvent.OnInternetError), back = Listen(EGlobalEvent.OnInternetReconnected);
 		TestWorld.Frames(6, 1f);
 		Assert.True(Pings() >= 1);
@@ -234,11 +227,11 @@ public class ServicesJobsTests
 		BuildInfoManager info = BuildInfoManager.Instance;
 		Assert.Equal("Build #1-INTERNAL, " + OnlineVersionChecker.DEFAULT_VERSION + "-rev0 at " + default(DateTime), info.ToString());
 		BuildInfoConfig config = ScriptableObject.CreateInstance<BuildInfoConfig>();
-		Set(config, "m_BuildJsonFile", new TextAsset("{\"build_number\":42,\"next_milestone\":\"BETA\",\"revision\":7,\"timestamp\":\"2026-08-01T10:30:00\",\"version\":\"1.2.3\"}"));
-		Set(info, "m_BuildInfoConfig", config);
+		ScreenLayouts.SetField(config, "m_BuildJsonFile", new TextAsset("{\"build_number\":42,\"next_milestone\":\"BETA\",\"revision\":7,\"timestamp\":\"2026-08-01T10:30:00\",\"version\":\"1.2.3\"}"));
+		ScreenLayouts.SetField(info, "m_BuildInfoConfig", config);
 		info.ForceReloadInfoData();
 		Assert.Equal("Build #42-BETA, 1.2.3-rev7 at " + new DateTime(2026, 8, 1, 10, 30, 0), info.ToString());
-		Set(info, "m_BuildInfoConfig", null);
+		ScreenLayouts.SetField(info, "m_BuildInfoConfig", null);
 		info.ForceReloadInfoData();
 		Assert.Equal("Build #0-, -rev0 at " + default(DateTime), info.ToString());
 	}

@@ -114,6 +114,13 @@ public static class TestWorld
 		}
 	}
 
+	/// <summary>Logs the account in on the game-server stand-in and runs frames until the user is connected.</summary>
+	public static void LogIn(string aName, string aPassword)
+	{
+		NordadexManager.Instance.DowManager.Login(aName, aPassword, null);
+		Until(() => NordadexManager.Instance.UserConnected);
+	}
+
 	public static T Screen<T>(EScreen aScreen) where T : BaseScreen
 	{
 		return ScreenManager.Instance.GetScreen(aScreen) as T;
