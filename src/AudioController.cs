@@ -11,8 +11,6 @@ namespace Frima.Igloo.Sound {
 
 		private AudioSource m_Source;
 
-		public AudioSource Source { get { return m_Source; } }
-
 		void Awake() {
 			m_Source = GetComponent<AudioSource>();
 			if (m_Source == null) {

@@ -5,8 +5,8 @@ using UnityEngine;
 
 namespace Allalor.Igloo.CheatManager {
 	/// <summary>
-	/// Runs the cheat whose key is pressed: the key bindings are read from the game assembly at
-	/// start. The cheat list shown on the cheat screen is fetched on demand.
+	/// Runs the cheat whose key is pressed: the cheats are read from the game assembly once, at
+	/// start. The list shown on the cheat screen is fetched from them on demand.
 	/// </summary>
 	public class CheatManager : MonoSingleton<CheatManager> {
 		public class Cheat {
@@ -45,7 +45,7 @@ namespace Allalor.Igloo.CheatManager {
 				return;
 			}
 			m_Cheats.Clear();
-			m_Cheats.AddRange(FindCheats());
+			m_Cheats.AddRange(m_KeyCheats);
 			CheatsSearched = true;
 			FetchCount++;
 		}

@@ -7,12 +7,9 @@ using UnityEngine.Host;
 /// objects.
 /// </summary>
 public class GameSceneManager : MonoSingleton<GameSceneManager> {
-	public EScene CurrentScene { get; private set; }
-
 	public void ChangeSceneWithoutTransition(EScene aScene) {
 		if (ApplicationManager.useDebugLog) {Debug.Log(Time.frameCount + " GameSceneManager::ChangeSceneWithoutTransition " + aScene);}
 		Engine.DestroySceneObjects();
-		CurrentScene = aScene;
 		SceneLayouts.Build(aScene);
 	}
 

@@ -19,8 +19,6 @@ public class PoolCreator : MonoBehaviour {
 	private readonly Dictionary<string, Stack<GameObject>> m_Free = new Dictionary<string, Stack<GameObject>>();
 	private readonly HashSet<GameObject> m_Owned = new HashSet<GameObject>();
 
-	public bool IsInitialized { get; private set; }
-
 	/// <summary>
 	/// Fills each pool up to its count of ready objects.
 	/// </summary>
@@ -34,7 +32,6 @@ public class PoolCreator : MonoBehaviour {
 				free.Push(CreateInstance(item.m_Prefab));
 			}
 		}
-		IsInitialized = true;
 	}
 
 	public int FreeCount(string aName) {
@@ -83,7 +80,6 @@ public class PoolCreator : MonoBehaviour {
 		}
 		m_Owned.Clear();
 		m_Free.Clear();
-		IsInitialized = false;
 	}
 
 	private GameObject CreateInstance(GameObject aPrefab) {
