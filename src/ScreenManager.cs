@@ -4,10 +4,13 @@ using UnityEngine;
 namespace allalor.screenmanager {
 	/// <summary>
 	/// Keeps the open screens in attach order (newest last). Screens are children of this
-	/// persistent object, so they outlive scene loads until removed.
+	/// persistent object, so they outlive scene loads until removed. Screens attached in one frame
+	/// stack up: each one below waits inactive, not yet started, until the screens above it are
+	/// removed (the menu attached under a popup starts when the popup closes).
 	/// </summary>
 	public class ScreenManager : MonoSingleton<ScreenManager> {
 		private readonly List<BaseScreen> m_Screens = new List<BaseScreen>();
+		private readonly Dictionary<BaseScreen, int> m_AttachFrames = new Dictionary<BaseScreen, int>();
 
 		public List<BaseScreen> AllScreens {
 			get {
@@ -28,7 +31,17 @@ namespace allalor.screenmanager {
 			screen.ScreenType = aScreen;
 			screen.ParentScreen = aParent;
 			screen.transform.SetParent(transform);
-			m_Screens.Add(screen);
+			if (aScreen == EScreen.BackGround) {
+				// The background stays behind every screen.
+				m_Screens.Insert(0, screen);
+			} else {
+				BaseScreen below = GetNewest();
+				if (below != null && m_AttachFrames[below] == Time.frameCount) {
+					below.gameObject.SetActive(false);
+				}
+				m_Screens.Add(screen);
+			}
+			m_AttachFrames[screen] = Time.frameCount;
 			if (ApplicationManager.useDebugLog) {Debug.Log(Time.frameCount + " ScreenManager::AttachScreen " + aScreen + " parent " + aParent);}
 			if (aInfos != null) {
 				screen.SetInfos(aInfos);
@@ -71,8 +84,13 @@ namespace allalor.screenmanager {
 				return;
 			}
 			m_Screens.Remove(aScreen);
+			m_AttachFrames.Remove(aScreen);
 			if (ApplicationManager.useDebugLog) {Debug.Log(Time.frameCount + " ScreenManager::RemoveScreen " + aScreen.ScreenType);}
 			Destroy(aScreen.gameObject);
+			BaseScreen newest = GetNewest();
+			if (newest != null && !newest.gameObject.activeSelf) {
+				newest.gameObject.SetActive(true);
+			}
 		}
 
 		/// <summary>
@@ -86,6 +104,11 @@ namespace allalor.screenmanager {
 					RemoveScreen(screens[i]);
 				}
 			}
+		}
+
+		private BaseScreen GetNewest() {
+			Prune();
+			return m_Screens.Count > 0 ? m_Screens[m_Screens.Count - 1] : null;
 		}
 
 		private void Prune() {

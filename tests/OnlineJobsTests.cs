@@ -252,11 +252,17 @@ public class OnlineJobsTests
 		InvitationPopup popup = (InvitationPopup)Assert.Single(ScreenManager.Instance.GetScreens(EScreen.InvitePopup));
 		Assert.Contains("Ann's game", TestWorld.Text(popup));
 		TestWorld.Click(popup, "m_AcceptBtn");
-		TestWorld.Frames(1);
-		Assert.True(Is(EScreen.LobbyPrivate));
+		TestWorld.Frames(5);
+		BaseScreen lobby = TestWorld.Screen<BaseScreen>(EScreen.LobbyPrivate);
+		Assert.True(lobby.gameObject.activeSelf && !TestWorld.Screen<BaseScreen>(EScreen.MainMenuScreen).gameObject.activeSelf);
 		Assert.True(GM.GameInfo.IsPrivate);
 		Assert.Equal(game.Id, Dow.ServerConnection.GameId);
 		Assert.Equal("Ann:Human Bob:Medium " + Me.name + ":Human", string.Join(" ", GM.GameInfo.Players.Select(p => p.Name + ":" + (p.Agent is AIAgent ? ((AIAgent)p.Agent).AILevel.ToString() : "Human"))));
+		// Leaving the lobby shows the menu beneath it, which starts and resets the game info.
+		TestWorld.Click(lobby, "OnBackClick");
+		TestWorld.Frames(3);
+		Assert.True(TestWorld.Screen<BaseScreen>(EScreen.MainMenuScreen).gameObject.activeSelf && !Is(EScreen.LobbyPrivate));
+		Assert.False(GM.GameInfo.IsPrivate);
 	}
 
 	[Fact]
