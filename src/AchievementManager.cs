@@ -10,7 +10,6 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 	public List<AchievementData> m_Achievements = new List<AchievementData>();
 
 	private readonly Queue<AchievementData> m_NewAchievements = new Queue<AchievementData>();
-	private readonly HashSet<EAchievementType> m_Unlocked = new HashSet<EAchievementType>();
 
 	public bool HasNewAchievement => m_NewAchievements.Count > 0;
 
@@ -23,12 +22,15 @@ public class AchievementManager : MonoSingleton<AchievementManager>
 	}
 
 	/// <summary>
-	/// Queues the achievement unless it was unlocked before.
+	/// Queues the achievement unless it was unlocked before; the unlocked ones are saved with the profile.
 	/// </summary>
 	public bool Unlock(AchievementData aAchievement)
 	{
-		if (aAchievement == null || !m_Unlocked.Add(aAchievement.m_Type))
+		IglooSaveGameManager saves = MonoSingleton<IglooSaveGameManager>.Instance;
+		if (aAchievement == null || saves.DataProfile.m_UnlockedAchievements.Contains(aAchievement.m_Type))
 			return false;
+		saves.DataProfile.m_UnlockedAchievements.Add(aAchievement.m_Type);
+		saves.SaveProfile();
 		m_NewAchievements.Enqueue(aAchievement);
 		return true;
 	}

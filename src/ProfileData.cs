@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// The player's profile as saved; the rate-my-app fields drive the rate prompt at boot.
 /// </summary>
@@ -11,4 +13,5 @@ public class ProfileData {
 	public int m_NbGamesPlayedLastTimeRatePopupShown;
 	/// <summary>DateTime.ToBinary of the last prompt.</summary>
 	public long m_LastTimeRatePopupDisplayed;
+	public List<EAchievementType> m_UnlockedAchievements = new List<EAchievementType>();
 }

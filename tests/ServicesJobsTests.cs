@@ -256,6 +256,16 @@ public class ServicesJobsTests
 	}
 
 	[Fact]
+	public void AnAchievementUnlockedBeforeANewBootOnTheSameFolderIsNotUnlockedAgain()
+	{
+		TestWorld.Boot(false);
+		Assert.True(AchievementManager.Instance.Unlock(EAchievementType.FirstGame));
+		TestWorld.Boot(false, aFolder: Application.persistentDataPath);
+		Assert.False(AchievementManager.Instance.Unlock(EAchievementType.FirstGame));
+		Assert.True(AchievementManager.Instance.Unlock(EAchievementType.FirstVictory));
+	}
+
+	[Fact]
 	public void AFailedPurchaseNamesTheLocalizedTitleAndUnlocksNothing()
 	{
 		TestWorld.Boot();

@@ -69,15 +69,15 @@ public static class TestWorld
 
 	/// <summary>
 	/// A clean world with the boot objects; the first-run tutorial offer is marked as seen unless aFtue. With
-	/// aMenu the menu scene loads and its first frames run.
+	/// aMenu the menu scene loads and its first frames run. Saves go to aFolder, else to a new folder.
 	/// </summary>
-	public static void Boot(bool aMenu = true, bool aFtue = false, Action aBeforeMenu = null)
+	public static void Boot(bool aMenu = true, bool aFtue = false, Action aBeforeMenu = null, string aFolder = null)
 	{
 		StartHttp();
 		Online = true;
 		Files.Clear();
 		Engine.Reset();
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = aFolder ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Analytics.AnalyticsService.Clear();
 		OnlineServer.Current = new OnlineServer();
 		OnlineServer.Current.ClientVersion = OnlineVersionChecker.LocalVersion;

@@ -503,11 +503,8 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (s_Path == null)
-				{
-					string path = s_Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "engine-data-" + Guid.NewGuid().ToString("N"));
-					AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { System.IO.Directory.Delete(path, true); } catch (Exception) { } };
-				}
+				// As Unity's: one folder per user and game, kept across runs.
+				s_Path = s_Path ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "unity3d", "Game");
 				System.IO.Directory.CreateDirectory(s_Path);
 				return s_Path;
 			}
