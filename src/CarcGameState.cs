@@ -90,29 +90,35 @@ public class CarcGameState : GameState
 				Agent = player.Agent.PlayerType, AILevel = ai != null ? ai.AILevel : EAILevel.Medium,
 				Color = new[] { player.PlayerColor.r, player.PlayerColor.g, player.PlayerColor.b, player.PlayerColor.a },
 				Score = player.Score,
-				Meeples = player.MeeplesOnBoard.Select(m => new SaveMeeple { Type = m.Type, X = m.TileX, Y = m.TileY, Feature = m.Feature }).ToList()
+				Meeples = player.MeeplesOnBoard.Where(m => m.Region == null || !m.Region.IsClosed).Select(m => new SaveMeeple { Type = m.Type, X = m.TileX, Y = m.TileY, Feature = m.Feature }).ToList()
 			});
 		}
 		return JsonConvert.SerializeObject(data, s_Converters);
 	}
 
 	/// <summary>
-	/// Reads a save back: the players replace the game's, and the board is laid again by
-	/// Board.Initialize.
+	/// Reads a save back: the players replace the game's (online, the seats stay and take their saved
+	/// score and meeples), and the board is laid again by Board.Initialize.
 	/// </summary>
 	public void Load(string aData)
 	{
 		SaveData data = JsonConvert.DeserializeObject<SaveData>(aData, s_Converters);
 		if (data == null)
 			return;
+		List<CarcPlayer> seats = m_Info.IsOnline ? m_Info.Players : new List<CarcPlayer>();
 		m_Info.PlayersBySlotIndex.Clear();
 		m_Info.GameVersions.FlagValue = data.GameVersions;
 		foreach (SavePlayer saved in data.Players.OrderBy(p => p.Slot))
 		{
-			Agent agent = saved.Agent == EPlayerType.AI ? new AIAgent(saved.AILevel) : saved.Agent == EPlayerType.Tutorial ? new TutorialAgent() : (Agent)new HumanAgent();
-			CarcPlayer player = new CarcPlayer(saved.Name, saved.LocalId, agent) { WWWPlayerID = saved.WWWId, Score = saved.Score };
-			if (saved.Color != null && saved.Color.Length == 4)
-				player.PlayerColor = new Color(saved.Color[0], saved.Color[1], saved.Color[2], saved.Color[3]);
+			CarcPlayer player = seats.Find(p => p.WWWPlayerID == saved.WWWId);
+			if (player == null)
+			{
+				Agent agent = saved.Agent == EPlayerType.AI ? new AIAgent(saved.AILevel) : saved.Agent == EPlayerType.Tutorial ? new TutorialAgent() : (Agent)new HumanAgent();
+				player = new CarcPlayer(saved.Name, saved.LocalId, agent) { WWWPlayerID = saved.WWWId };
+				if (saved.Color != null && saved.Color.Length == 4)
+					player.PlayerColor = new Color(saved.Color[0], saved.Color[1], saved.Color[2], saved.Color[3]);
+			}
+			player.Score = saved.Score;
 			foreach (SaveMeeple meeple in saved.Meeples)
 				player.MeeplesOnBoard.Add(new MeepleData { Owner = player, Type = meeple.Type, TileX = meeple.X, TileY = meeple.Y, Feature = meeple.Feature, IsOnBoard = true });
 			m_Info.AddPlayer(player, saved.Slot);

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 using com.zenmerix;
 using com.zenmerix.async;
 using NordadexDigital.PlayReal.Plugin.Network;
+using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
@@ -17,6 +19,8 @@ public class DOWManager {
 	public static float ReconnectDelay = 2f;
 	/// <summary>Seconds of trying before OnCantReconnectToServerEvent.</summary>
 	public static float ReconnectTimeout = 30f;
+	/// <summary>Seconds between two requests for the user's games while signed in.</summary>
+	private const float USER_GAMES_DELAY = 5f;
 
 	public event Action<IGameDetails, Player> OnReceiveGameInvite;
 	/// <summary>Raised when a new list of open games (LobbyGameList) arrives.</summary>
@@ -31,6 +35,7 @@ public class DOWManager {
 	private bool m_Reconnecting;
 	private float m_ReconnectElapsed;
 	private float m_SinceLastAttempt;
+	private float m_SinceUserGames;
 
 	public Persistence Persistence { get; private set; }
 	public ServerConnection ServerConnection { get; private set; }
@@ -79,6 +84,10 @@ public class DOWManager {
 		ServerConnection.LobbyLeftEvent += (gameId, player) => Dispatch(EGlobalEvent.OnDOWPlayerChanged, player);
 		ServerConnection.InvitationEvent += OnInvitation;
 		ServerConnection.AvatarUrlEvent += OnAvatarUrl;
+		ServerConnection.LobbyJoinedEvent += (details, player) => SetPresence(details.game_id, player, EPlayerPresence.InGame);
+		ServerConnection.LobbyLeftEvent += (gameId, player) => SetPresence(gameId, player, EPlayerPresence.Absent);
+		ServerConnection.ForfeitEvent += OnForfeit;
+		ServerConnection.MoveEvent += OnMove;
 	}
 
 	/// <summary>
@@ -102,11 +111,17 @@ public class DOWManager {
 	}
 
 	/// <summary>
-	/// Delivers the connection's answers, and while reconnecting tries again every ReconnectDelay
-	/// seconds when the internet is up, until ReconnectTimeout.
+	/// Delivers the connection's answers, asks for the user's games every USER_GAMES_DELAY seconds while
+	/// signed in, and while reconnecting tries again every ReconnectDelay seconds when the internet is up,
+	/// until ReconnectTimeout.
 	/// </summary>
 	public void Update(float aDeltaTime) {
 		ServerConnection.Poll();
+		m_SinceUserGames += aDeltaTime;
+		if (IsLoggedIn && m_SinceUserGames >= USER_GAMES_DELAY) {
+			m_SinceUserGames = 0f;
+			ServerConnection.RequestUserGames();
+		}
 		if (!m_Reconnecting || ServerConnection.ConnectionState != ConnectionState.Disconnected) {
 			return;
 		}
@@ -208,15 +223,26 @@ public class DOWManager {
 		// The game's seats with their clocks: players who forfeited, left or ran out of time play on as robots.
 		foreach (Player player in aGame.players) {
 			PlayerClock clock = aGame.clock.Find(c => c.player_id == player.id);
-			bool gone = HasLeft(aGame, player.id) || IsOutOfTime(aGame, player.id);
+			bool left = HasLeft(aGame, player.id);
+			bool gone = left || IsOutOfTime(aGame, player.id);
 			CarcPlayer seat = new CarcPlayer(player);
+			seat.Presence = left ? EPlayerPresence.Absent : EPlayerPresence.InGame;
 			seat.Agent = gone && player.id != GetMyPlayer().id ? (Agent)new AIAgent(EAILevel.Medium) : new HumanAgent();
 			info.AddPlayer(seat);
 			if (clock != null && seat.ClockArmed()) {
 				seat.SetClock(seat.GetGameTotalTime().TotalSeconds, clock.clock.remaining);
 			}
 		}
+		info.GameStateBinary = aGame.game_state;
 		ServerConnection.SwitchedToGameRequest(aGame.game_id);
+	}
+
+	/// <summary>A move played at this device in the current online game goes to the server with the game state
+	/// after it, and is the pending TempEvent until the server confirms it.</summary>
+	public void SendMove(GameEvent aMove) {
+		CarcGameInfo info = MonoSingleton<NordadexManager>.Instance.GameInfo;
+		info.GameState.TempEvent = aMove;
+		ServerConnection.SendMove(Persistence.CurrentGameDetails.game_id, JsonConvert.SerializeObject(aMove), Encoding.UTF8.GetBytes(info.CarcGameState.GetSaveGameData()));
 	}
 
 	public void Forfeit(long aGameId) {
@@ -391,6 +417,44 @@ public class DOWManager {
 	private void OnAvatarUrl(int aWWWId, string aUrl) {
 		if (!string.IsNullOrEmpty(aUrl)) {
 			Dispatch(EGlobalEvent.OnGetAvatarUrlSucess, aWWWId, aUrl);
+		}
+	}
+
+	/// <summary>The online game being played when it is aGameId, else null.</summary>
+	private CarcGameInfo CurrentGame(long aGameId) {
+		CarcGameInfo info = MonoSingleton<NordadexManager>.Instance.GameInfo;
+		GameDetails current = Persistence.CurrentGameDetails;
+		return info != null && info.IsOnline && current != null && current.game_id == aGameId ? info : null;
+	}
+
+	/// <summary>My own move comes back as the server's confirmation; another player's is pushed for GameFlow to play.</summary>
+	private void OnMove(long aGameId, Player aPlayer, string aMove) {
+		CarcGameInfo info = CurrentGame(aGameId);
+		if (info == null) {
+			return;
+		}
+		if (info.IsMyPlayer(aPlayer)) {
+			info.GameState.TempEvent = null;
+		} else {
+			info.GameState.PushEvent(JsonConvert.DeserializeObject<GameEvent>(aMove));
+		}
+	}
+
+	/// <summary>A player joining or leaving the current game: its seat's presence follows.</summary>
+	private CarcPlayer SetPresence(long aGameId, Player aPlayer, EPlayerPresence aPresence) {
+		CarcGameInfo info = CurrentGame(aGameId);
+		CarcPlayer seat = info != null ? info.Players.Find(p => p.WWWPlayerID == aPlayer.w_w_w_id) : null;
+		if (seat != null) {
+			seat.Presence = aPresence;
+		}
+		return seat;
+	}
+
+	/// <summary>A player forfeiting the current game is gone, and a medium robot plays the seat.</summary>
+	private void OnForfeit(long aGameId, Player aPlayer) {
+		CarcPlayer seat = SetPresence(aGameId, aPlayer, EPlayerPresence.Absent);
+		if (seat != null) {
+			seat.Agent = new AIAgent(EAILevel.Medium);
 		}
 	}
 

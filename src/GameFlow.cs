@@ -110,6 +110,8 @@ public class GameFlow
 			foreach (MeepleData meeple in region.Meeples.FindAll(m => m.IsOnBoard))
 				game.AddRegionToAnimClose(meeple, region);
 		}
+		if (aInfo.IsOnline && player.IsMe())
+			MonoSingleton<NordadexManager>.Instance.DowManager.SendMove(move);
 		if (game.m_RegionToClose.Count > 0 && game.IsMainThread && !aInfo.CarcGameState.IsLoading && aManager.CamTarget != null)
 		{
 			Phase = EGamePhase.WaitScoring;

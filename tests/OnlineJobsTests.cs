@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using allalor.screenmanager;
 using com.zenmerix;
 using com.zenmerix.async;
 using com.zenmerix.server;
+using Newtonsoft.Json;
+using NordadexDigital.PlayReal.Plugin.Network;
 using UnityEngine;
 using Xunit;
 
@@ -362,6 +365,83 @@ public class OnlineJobsTests
 		Assert.Equal(3600, mine.clock.remaining);
 		TestWorld.Frames(30);
 		Assert.InRange(mine.clock.remaining, 3594, 3596);
+	}
+
+	/// <summary>A second client of the server stand-in, signed in and in the game.</summary>
+	static ServerConnection Client(string aName, string aPassword, ServerGame aGame)
+	{
+		ServerConnection client = new ServerConnection();
+		client.Connect(aName, aPassword);
+		client.Poll();
+		client.SwitchedToGameRequest(aGame.Id);
+		return client;
+	}
+
+	static GameInstance Resume(ServerGame aGame)
+	{
+		GameInstance before = GM.Game;
+		GM.ResumeOnlineGame(aGame.Id);
+		TestWorld.Until(() => GM.Game != null && GM.Game != before && GM.Game.GameFlow.Phase == GameFlow.EGamePhase.PlayTurn, 1200);
+		return GM.Game;
+	}
+
+	[Fact]
+	public void WhileSignedInTheUserGamesAreAskedEveryFewSeconds()
+	{
+		Boot();
+		GM.ResumeOnlineGame(99);
+		TestWorld.Until(() => !GM.IsLoadingGame, 1200);
+		Assert.True(Is(EScreen.MainMenuScreen) && !Is(EScreen.LoadingScreen));
+		ServerGame game = Match(false);
+		S.SetTurn(game.Id, Me.id);
+		TestWorld.Until(() => Popup().Contains("will reload"), 360);
+	}
+
+	[Fact]
+	public void MovesGoThroughTheServerWhichKeepsTheStateThatARejoinRestores()
+	{
+		Boot();
+		ServerGame game = S.AddGame(Conf(), GameStatus.in_progress, Ann, Me);
+		ServerConnection ann = Client("Ann", "a", game);
+		List<GameEvent> annHears = new List<GameEvent>();
+		ann.MoveEvent += (id, player, move) => annHears.Add(JsonConvert.DeserializeObject<GameEvent>(move));
+		GameInstance match = Resume(game);
+		GameEvent annMove = match.Board.BoardState.GetValidPlacements(match.GameFlow.CurrentTile)[0];
+		ann.SendMove(game.Id, JsonConvert.SerializeObject(annMove), null);
+		TestWorld.Until(() => match.Board.BoardState.TileCount == 2 && match.GameFlow.Phase == GameFlow.EGamePhase.PlayTurn);
+		Assert.Equal(Me.id, game.Status.active_player);
+		GameEvent mine = match.Board.BoardState.GetValidPlacements(match.GameFlow.CurrentTile)[0];
+		Assert.True(match.GameFlow.PlayHumanMove(mine.X, mine.Y, mine.Rotation));
+		TestWorld.Frames(2);
+		ann.Poll();
+		Assert.Equal(new[] { annMove.TileId, mine.TileId }, annHears.Select(m => m.TileId));
+		Assert.Equal(Ann.id, game.Status.active_player);
+		Assert.False(GM.GameInfo.GameState.HasGameEventTemp);
+		match = Resume(game);
+		Assert.Equal(3, match.Board.BoardState.TileCount);
+		Assert.Equal("Ann", GM.GameInfo.CurrentPlayer.Name);
+	}
+
+	[Fact]
+	public void PlayersJoiningLeavingAndForfeitingShowOnTheirPanels()
+	{
+		Boot();
+		ServerGame game = S.AddGame(Conf(), GameStatus.in_progress, Ann, Me);
+		Resume(game);
+		HUDScreen hud = TestWorld.Screen<HUDScreen>(EScreen.HUDScreen);
+		HUDPlayer mine = hud.GetHUDPlayer(GM.GameInfo.Players[1]), hers = hud.GetHUDPlayer(GM.GameInfo.Players[0]);
+		Assert.False(mine.PlayerAnimator.GetBool("IsDisconnected"));
+		ServerConnection ann = Client("Ann", "a", game);
+		ann.LeaveLobby(game.Id);
+		TestWorld.Frames(2);
+		Assert.True(hers.PlayerAnimator.GetBool("IsDisconnected"));
+		ann.SwitchedToGameRequest(game.Id);
+		TestWorld.Frames(2);
+		Assert.False(hers.PlayerAnimator.GetBool("IsDisconnected"));
+		ann.Forfeit(game.Id);
+		TestWorld.Frames(2);
+		Assert.True(hers.PlayerAnimator.GetBool("IsDisconnected") && hers.MediumAIAvatar.gameObject.activeSelf);
+		TestWorld.Until(() => GM.GameInfo.CurrentPlayer.Name == Me.name);
 	}
 
 	[Fact]

@@ -82,6 +82,8 @@ namespace com.zenmerix.async
 		public int active_player;
 		/// <summary>Player ids in playing order, starting with the active player.</summary>
 		public List<int> next_player_ids = new List<int>();
+		/// <summary>The game state its players last sent (UTF-8 save text), null before the first move.</summary>
+		public byte[] game_state;
 	}
 
 	public class LobbyJoinDeniedRequest

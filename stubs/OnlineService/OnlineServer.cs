@@ -305,6 +305,37 @@ namespace com.zenmerix.server
 			if (Games.TryGetValue(aGameId, out game) && game.Status.players.Contains(aPlayer) && !game.Status.forfeiters.Contains(aPlayer.id))
 			{
 				game.Status.forfeiters.Add(aPlayer.id);
+				foreach (ServerConnection connection in m_Connections.FindAll(c => c.GameId == aGameId && c.Player != aPlayer))
+				{
+					connection.RaiseForfeit(aGameId, aPlayer);
+				}
+			}
+		}
+
+		/// <summary>A client now plays this game: the others in it hear that the player joined.</summary>
+		internal void SwitchTo(ServerConnection aConnection, long aGameId)
+		{
+			aConnection.GameId = aGameId;
+			ServerGame game;
+			if (Games.TryGetValue(aGameId, out game))
+			{
+				foreach (ServerConnection connection in m_Connections.FindAll(c => c.GameId == aGameId && c != aConnection))
+				{
+					connection.RaiseLobbyJoined(Copy(game.Details), aConnection.Player);
+				}
+			}
+		}
+
+		/// <summary>Keeps the state the mover sends, gives the turn to the next seat and tells every client in the game
+		/// (the mover's as its confirmation).</summary>
+		internal void Move(ServerConnection aConnection, long aGameId, string aMove, byte[] aState)
+		{
+			StatusReport status = Games[aGameId].Status;
+			status.game_state = aState;
+			SetTurn(aGameId, status.players[(status.players.IndexOf(aConnection.Player) + 1) % status.players.Count].id);
+			foreach (ServerConnection connection in m_Connections.FindAll(c => c.GameId == aGameId))
+			{
+				connection.RaiseMove(aGameId, aConnection.Player, aMove);
 			}
 		}
 
@@ -343,6 +374,7 @@ namespace com.zenmerix.server
 				left_players = new List<int>(aReport.left_players),
 				active_player = aReport.active_player,
 				next_player_ids = new List<int>(aReport.next_player_ids),
+				game_state = aReport.game_state,
 			};
 		}
 	}

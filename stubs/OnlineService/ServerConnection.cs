@@ -35,6 +35,9 @@ namespace NordadexDigital.PlayReal.Plugin.Network
 		public event Action<long, Player> LobbyLeftEvent;
 		public event Action<GameDetails, Player> InvitationEvent;
 		public event Action<int, string> AvatarUrlEvent;
+		public event Action<long, Player> ForfeitEvent;
+		/// <summary>A move (the mover's text) in the game this client is in.</summary>
+		public event Action<long, Player, string> MoveEvent;
 		/// <summary>The server's current client version; null when the server cannot be reached.</summary>
 		public event Action<string> VersionEvent;
 
@@ -184,10 +187,10 @@ namespace NordadexDigital.PlayReal.Plugin.Network
 			if (Online()) m_Server.Leave(this, aGameId);
 		}
 
-		/// <summary>Tells the server which game this client now plays; no answer.</summary>
+		/// <summary>Tells the server which game this client now plays; the others in it hear that the player joined.</summary>
 		public void SwitchedToGameRequest(long aGameId)
 		{
-			if (Online()) GameId = aGameId;
+			if (Online()) m_Server.SwitchTo(this, aGameId);
 		}
 
 		public void Forfeit(long aGameId)
@@ -199,6 +202,12 @@ namespace NordadexDigital.PlayReal.Plugin.Network
 		public void UpdateClock(long aGameId, double aRemaining)
 		{
 			if (Online()) m_Server.SetClock(aGameId, Player.id, aRemaining);
+		}
+
+		/// <summary>Sends this player's move with the game state after it; the server keeps the state.</summary>
+		public void SendMove(long aGameId, string aMove, byte[] aState)
+		{
+			if (Online()) m_Server.Move(this, aGameId, aMove, aState);
 		}
 
 		internal void RaiseLobbyJoined(GameDetails aDetails, Player aPlayer)
@@ -218,6 +227,16 @@ namespace NordadexDigital.PlayReal.Plugin.Network
 		internal void RaiseLobbyLeft(long aGameId, Player aPlayer)
 		{
 			Push(() => LobbyLeftEvent?.Invoke(aGameId, aPlayer));
+		}
+
+		internal void RaiseForfeit(long aGameId, Player aPlayer)
+		{
+			Push(() => ForfeitEvent?.Invoke(aGameId, aPlayer));
+		}
+
+		internal void RaiseMove(long aGameId, Player aPlayer, string aMove)
+		{
+			Push(() => MoveEvent?.Invoke(aGameId, aPlayer, aMove));
 		}
 
 		internal void RaiseInvitation(GameDetails aDetails, Player aFrom)
