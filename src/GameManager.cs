@@ -383,6 +383,8 @@ public class GameManager : MonoSingleton<GameManager> {
 		// first, or by CleanPrivateListener.
 		MonoSingleton<GenericEventManager>.Instance.AddListener<com.zenmerix.Player>(EGlobalEvent.OnPlayerJoinedLobby, OnPlayerJoinedPrivateSucess);
 		MonoSingleton<GenericEventManager>.Instance.AddListener<com.zenmerix.async.LobbyJoinDeniedRequest.JoinError>(EGlobalEvent.OnPlayerJoinLobbyDenied, OnPlayerJoinedPrivateFailed);
+		// Joined or denied, a later invitation to this game shows again.
+		MonoSingleton<NordadexManager>.Instance.DowManager.RemoveInviteGameFromListDisplayedPopup(aGameId);
 		// Remove other popup
 		List<EScreen> listScreen = new List<EScreen>() { EScreen.NotificationScreen };
 		ScreenManager.Instance.RemoveAllScreen(listScreen);
@@ -517,10 +519,6 @@ public class GameManager : MonoSingleton<GameManager> {
 		ScreenManager.Instance.RemoveAllScreen(listScreen);
 		ScreenManager.Instance.AttachScreen(EScreen.MainMenuScreen);
 		ScreenManager.Instance.AttachScreen(EScreen.LobbyPrivate, EScreen.AuthenticationConnectedPopup, null);
-
-		if (MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.CurrentGameDetails != null) {
-			MonoSingleton<NordadexManager>.Instance.DowManager.RemoveInviteGameFromListDisplayedPopup(MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.CurrentGameDetails.game_id);
-		}
 	}
 
 	private void OnPlayerJoinedPrivateFailed(com.zenmerix.async.LobbyJoinDeniedRequest.JoinError aCause) {
@@ -532,9 +530,6 @@ public class GameManager : MonoSingleton<GameManager> {
 		ScreenManager.Instance.RemoveAllScreen(listScreen);
 		ScreenManager.Instance.AttachScreen(EScreen.MainMenuScreen);
 		ScreenManager.Instance.AttachScreen(EScreen.AuthenticationConnectedPopup, EScreen.None, false);
-		if (MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.CurrentGameDetails != null) {
-			MonoSingleton<NordadexManager>.Instance.DowManager.RemoveInviteGameFromListDisplayedPopup(MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.CurrentGameDetails.game_id);
-		}
 	}
 
 	public void CleanPrivateListener() {
@@ -780,6 +775,7 @@ public class GameManager : MonoSingleton<GameManager> {
 	public void CancelAllPendingInvitePopup() {
 		List<BaseScreen> listScreen = ScreenManager.Instance.GetScreens(EScreen.InvitePopup);
 		for (int i = 0; i < listScreen.Count; ++i) {
+			MonoSingleton<NordadexManager>.Instance.DowManager.RemoveInviteGameFromListDisplayedPopup(listScreen[i].GetComponent<InvitationPopup>().GameId);
 			listScreen[i].Close();
 		}
 	}

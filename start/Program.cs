@@ -31,8 +31,10 @@ public static class Program
 		new Thread(() => { while (internet.IsListening) { try { HttpListenerContext c = internet.GetContext(); c.Response.StatusCode = 204; c.Response.Close(); } catch (Exception) { } } }) { IsBackground = true }.Start();
 		SceneLayouts.PingURL = "http://127.0.0.1:" + port + "/generate_204";
 
-		// This machine's player has an account on the game-server stand-in; nothing logs in by itself.
+		// This machine's player has an account on the game-server stand-in; nothing logs in by itself. The other
+		// accounts and open games are those stubs/OnlineService/StartServer.txt lists (copied next to the start).
 		OnlineServer.Current.AddAccount(LoginPopup.AccountName, LoginPopup.AccountPassword);
+		OnlineServer.Current.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "OnlineService", "StartServer.txt"));
 		OnlineServer.Current.ClientVersion = OnlineVersionChecker.LocalVersion;
 
 		ConcurrentQueue<string> typed = new ConcurrentQueue<string>();

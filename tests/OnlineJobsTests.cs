@@ -6,7 +6,7 @@ using com.zenmerix.server;
 using UnityEngine;
 using Xunit;
 
-public class OnlineJobsTests
+public partial class OnlineJobsTests
 {
 	static OnlineServer S { get { return OnlineServer.Current; } }
 	static DOWManager Dow { get { return NordadexManager.Instance.DowManager; } }

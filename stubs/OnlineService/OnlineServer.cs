@@ -1,5 +1,7 @@
 // Stand-in for the online service's game server: accounts, friends, games, lobbies and invitations held in memory, filled by the start or a test.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using com.zenmerix.async;
 using NordadexDigital.PlayReal.Plugin.Network;
 using JoinError = com.zenmerix.async.LobbyJoinDeniedRequest.JoinError;
@@ -231,6 +233,41 @@ namespace com.zenmerix.server
 			foreach (ServerConnection connection in m_Connections.FindAll(c => c.GameId == aGameId))
 			{
 				connection.RaiseLobbyJoined(Copy(game.Details), player);
+			}
+			if (!game.Details.configuration.is_private && game.Status.players.Count >= game.Details.configuration.max_players)
+			{
+				StartGame(aGameId);
+			}
+		}
+
+		/// <summary>Starts the game (a full public lobby starts by itself): the clients in it get their game lists.</summary>
+		public void StartGame(long aGameId)
+		{
+			Games[aGameId].Status.status = GameStatus.in_progress;
+			foreach (ServerConnection connection in m_Connections.FindAll(c => c.GameId == aGameId))
+			{
+				connection.RequestUserGames();
+			}
+		}
+
+		/// <summary>Adds the accounts and open games a data file lists, one a line (its comments give the columns).</summary>
+		public void Load(string aPath)
+		{
+			foreach (string line in File.ReadAllLines(aPath))
+			{
+				string[] f = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (f.Length > 0 && f[0] == "account")
+				{
+					Player player = AddAccount(f[1], f[2]);
+					player.karma = int.Parse(f[3]);
+					player.games_played = int.Parse(f[4]);
+				}
+				else if (f.Length > 0 && f[0] == "game")
+				{
+					GameConfiguration configuration = new GameConfiguration { name = "{0}'s game", max_players = int.Parse(f[2]), timeout = int.Parse(f[3]), min_karma = int.Parse(f[4]), ranked = f[5] == "yes", expansions = int.Parse(f[7]) };
+					configuration.game_mode = f[6] == "yes" ? GameConfiguration.GameMode.ROBOT_HOTSWAP : GameConfiguration.GameMode.NORMAL;
+					AddGame(configuration, GameStatus.waiting_for_players, Accounts.Find(a => a.Player.name == f[1]).Player);
+				}
 			}
 		}
 
