@@ -1,0 +1,19 @@
+using allalor.screenmanager;
+using frima.localization.driver;
+
+/// <summary>
+/// The options: a button per language of the game makes it the driver's language, and the open
+/// labels follow.
+/// </summary>
+public class OptionMenu : BaseScreen {
+	protected override void Awake() {
+		base.Awake();
+		foreach (LanguageAndCulture language in LocalizationDriver.Languages) {
+			ScreenLayouts.MakeButton(transform, "Language_" + language.TwoLetterCode, language.Culture.Parent.NativeName, () => LocalizationDriver.Current.SetLanguage(language));
+		}
+	}
+
+	public void OnBackClick() {
+		ScreenLayouts.BackToMainMenu(this);
+	}
+}
