@@ -1,20 +1,33 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using allalor.screenmanager;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The in-game HUD: one HUDPlayer panel per player, kept on the score system's totals, an end
 /// panel for the end of the game, and a button that saves a local game and leaves to the menu.
+/// On the turn of a human at this device: the drawn tile, a button that turns it, one that steps
+/// the feature getting a follower, and a button per cell where the tile fits in that rotation.
+/// A switch shows the fields' owners (the region viewer).
 /// </summary>
 public class HUDScreen : BaseScreen {
 	public Transform m_PlayersRoot;
 	public GameObject m_EndPanel;
 	public Button m_QuitBtn;
+	public TextMeshProUGUI m_TileText;
+	public Button m_RotateBtn;
+	public Button m_FollowerBtn;
+	public Transform m_Cells;
+	public Button m_RegionViewerBtn;
 
 	private readonly List<HUDPlayer> m_Panels = new List<HUDPlayer>();
 	private ScoreSystem m_ScoreSystem;
+	private Tile m_Tile;
+	private int m_Rotation;
+	private int m_Feature;
 
 	public List<HUDPlayer> Panels { get { return m_Panels; } }
 
@@ -22,6 +35,14 @@ public class HUDScreen : BaseScreen {
 		base.Awake();
 		m_EndPanel.SetActive(false);
 		m_QuitBtn.onClick.AddListener(OnQuitClick);
+		m_RotateBtn.onClick.AddListener(() => { m_Rotation = (m_Rotation + 1) % 4; ShowTurn(); });
+		m_FollowerBtn.onClick.AddListener(() => { m_Feature = m_Feature + 1 < m_Tile.Features.Count ? m_Feature + 1 : -1; ShowTurn(); });
+		m_RegionViewerBtn.onClick.AddListener(() => {
+			GameInstance game = MonoSingleton<GameManager>.Instance.Game;
+			game.RegionViewerActive = !game.RegionViewerActive;
+			game.RefreshRegionViewer();
+		});
+		ShowTurn();
 	}
 
 	/// <summary>
@@ -53,11 +74,44 @@ public class HUDScreen : BaseScreen {
 	}
 
 	/// <summary>
-	/// Marks aPlayer's panel as the one whose turn it is (null: nobody's).
+	/// Marks aPlayer's panel as the one whose turn it is (null: nobody's); a human at this device
+	/// gets the turn's buttons for the drawn tile.
 	/// </summary>
 	public void SetCurrentPlayer(CarcPlayer aPlayer) {
 		foreach (HUDPlayer panel in m_Panels) {
 			panel.SetCurrentPlayer(panel.Player == aPlayer);
+		}
+		m_Tile = aPlayer != null && aPlayer.IsMe() ? MonoSingleton<GameManager>.Instance.Game.GameFlow.CurrentTile : null;
+		m_Rotation = 0;
+		m_Feature = -1;
+		ShowTurn();
+	}
+
+	/// <summary>
+	/// The tile's sides once turned (north, east, south, west), the follower's feature and the cells;
+	/// out of a human's turn none of the turn's parts.
+	/// </summary>
+	private void ShowTurn() {
+		foreach (Component part in new Component[] { m_TileText, m_RotateBtn, m_FollowerBtn, m_Cells }) {
+			part.gameObject.SetActive(m_Tile != null);
+		}
+		foreach (Button old in m_Cells.GetComponentsInChildren<Button>(true)) {
+			old.gameObject.SetActive(false);
+			Destroy(old.gameObject);
+		}
+		if (m_Tile == null) {
+			return;
+		}
+		string feature = m_Feature < 0 ? "none" : (m_Tile.Features[m_Feature].Type + " " + string.Concat("NESW".Where((side, i) => Tile.Covers(m_Tile.Features[m_Feature], i, m_Rotation)))).TrimEnd();
+		m_TileText.text = "Tile " + m_Tile.m_Id + ": " + string.Concat(Enumerable.Range(0, 4).Select(side => m_Tile.GetEdge(side, m_Rotation))) + (m_Tile.m_Cloister ? " and a cloister" : "") + ", follower: " + feature;
+		GameInstance game = MonoSingleton<GameManager>.Instance.Game;
+		foreach (GameEvent cell in game.Board.BoardState.GetValidPlacements(m_Tile).FindAll(m => m.Rotation == m_Rotation)) {
+			ScreenLayouts.MakeButton(m_Cells, "Cell " + cell.X + "," + cell.Y).onClick.AddListener(() => {
+				if (game.GameFlow.PlayHumanMove(cell.X, cell.Y, cell.Rotation, m_Feature)) {
+					m_Tile = null;
+					ShowTurn();
+				}
+			});
 		}
 	}
 

@@ -5,6 +5,7 @@ using Analytics;
 using com.zenmerix;
 using com.zenmerix.server;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using W = TestWorld;
 
@@ -359,5 +360,75 @@ public class LocalGameJobsTests
 		Assert.True(other.m_UserLeave.activeSelf);
 		W.Until(() => !other.m_UserLeave.activeSelf);
 		Assert.Equal(4, Info.CarcGameState.TurnPlayed);
+	}
+
+	static Button Cell() { return Hud.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name.StartsWith("Cell ")); }
+
+	/// <summary>Waits for my turn's buttons and turns the tile until a cell is offered: the first one (null: the game ended).</summary>
+	static Button MyTurn()
+	{
+		W.Until(() => W.Button(Hud, "m_RotateBtn") != null || Game.EndGameSequenceStarted, 3000);
+		if (Game.EndGameSequenceStarted)
+			return null;
+		while (Cell() == null)
+			W.Click(Hud, "m_RotateBtn");
+		return Cell();
+	}
+
+	[Fact]
+	public void TheUserPlaysALocalGameAgainstARobotToTheScoreboardThroughTheHudsButtons()
+	{
+		Start(1);
+		WaitTurn(0);
+		Tile tile = Game.GameFlow.CurrentTile;
+		Assert.StartsWith("Tile " + tile.m_Id + ": " + tile.m_Edges, Hud.m_TileText.text);
+		W.Click(Hud, "m_FollowerBtn");
+		Assert.Contains("follower: " + tile.Features[0].Type, Hud.m_TileText.text);
+		Assert.False(Game.GameFlow.PlayHumanMove(0, 0, 0));
+		W.Frames(2);
+		Assert.Equal(1, Game.Board.BoardState.TileCount);
+		Assert.NotNull(W.Button(Hud, "m_RotateBtn"));
+		Button cell = MyTurn();
+		string shown = Hud.m_TileText.text;
+		string[] xy = cell.name.Substring(5).Split(',');
+		W.Click(Hud, cell.name);
+		Assert.Null(W.Button(Hud, "m_RotateBtn"));
+		PlacedTile laid = Game.Board.BoardState.GetTile(int.Parse(xy[0]), int.Parse(xy[1]));
+		Assert.StartsWith("Tile " + tile.m_Id + ": " + string.Concat(Enumerable.Range(0, 4).Select(s => tile.GetEdge(s, laid.Rotation))), shown);
+		Assert.Same(tile, laid.Tile);
+		Assert.Equal("6", Hud.GetHUDPlayer(Info.Players[0]).MeepleNumberTxt.text);
+		int turns = 1;
+		for (cell = MyTurn(); cell != null; cell = MyTurn(), turns++)
+		{
+			Assert.Equal("Ann", Info.CurrentPlayer.Name);
+			W.Click(Hud, cell.name);
+		}
+		W.Until(() => W.Open(EScreen.VictoryScreenSolo) || W.Open(EScreen.TieScreen), 2000);
+		while (!W.Open(EScreen.ScoreboardScreen))
+			W.Click(ScreenManager.Instance.GetComponentsInChildren<BaseScreen>().Last(), "m_ContinueBtn");
+		Assert.Empty(TileManager.Instance.TilesLeft);
+		Assert.Equal(Game.Board.BoardState.TileCount - 1, Info.CarcGameState.TurnPlayed);
+		Assert.Equal((Info.CarcGameState.TurnPlayed + 1) / 2, turns);
+		Assert.Equal(Info.Players.OrderByDescending(p => p.Score).Select(p => p.Name), W.Screen<ScoreboardScreen>(EScreen.ScoreboardScreen).Players.Select(p => p.Name));
+	}
+
+	[Fact]
+	public void TheHudSwitchesShowTheFieldsOwnersAndAPanelsMeepleDetail()
+	{
+		Start(1);
+		WaitTurn(0);
+		Region field = Root(ERegionType.Field);
+		Put(Info.Players[0], field, EMeepleType.Follower);
+		W.Click(Hud, "m_RegionViewerBtn");
+		Assert.True(field.ViewerActive);
+		Assert.Equal(Info.Players[0].PlayerColor, field.ViewerColor);
+		W.Click(Hud, "m_RegionViewerBtn");
+		Assert.False(field.ViewerActive);
+		HUDPlayer panel = Hud.GetHUDPlayer(Info.Players[0]);
+		W.Click(panel, "HUDPlayer_Ann_MeepleDetail");
+		Assert.True(panel.MeepleDetail.activeSelf);
+		Assert.Equal("6", panel.MeepleImages.First(m => m.m_MeepleType == EMeepleType.Follower).m_MeepleCountText.text);
+		W.Click(panel, "HUDPlayer_Ann_MeepleDetail");
+		Assert.False(panel.MeepleDetail.activeSelf);
 	}
 }
