@@ -9,7 +9,8 @@ using Object = UnityEngine.Object;
 /// <summary>
 /// What each scene holds, built in code: the boot scene's persistent managers with their
 /// inspector values, the menu scene (the main menu opens at app boot), and the game and tutorial
-/// scenes' game instance, board, camera and camera target.
+/// scenes' game instance, board, camera and camera target; the tutorial's camera follows the main
+/// one and shows the tutorial's text (its first key).
 /// </summary>
 public static class SceneLayouts {
 	/// <summary>Service addresses; a run or a test points them elsewhere before BuildBoot.</summary>
@@ -125,10 +126,15 @@ public static class SceneLayouts {
 				}
 				break;
 			case EScene.GameScene:
-				BuildGame();
+				BuildGame<GameInstance>();
 				break;
 			case EScene.TutoScene:
-				BuildGame();
+				BuildGame<TutorialGameInstance>();
+				GameObject tutorial = new GameObject("TutorialCamera");
+				tutorial.SetActive(false);
+				tutorial.AddComponent<TutorialCamera>();
+				tutorial.AddComponent<TutorialLocalizationComponent>().m_TextMeshPro = tutorial.AddComponent<TMPro.TextMeshProUGUI>();
+				tutorial.SetActive(true);
 				MonoSingleton<TutorialManager>.Instance.StartTutorial();
 				break;
 		}
@@ -140,7 +146,7 @@ public static class SceneLayouts {
 	/// prefab (kept in an inactive holder, so its clone plays). GameInstance.Start registers the
 	/// instance with GameManager.
 	/// </summary>
-	private static GameInstance BuildGame() {
+	private static GameInstance BuildGame<T>() where T : GameInstance {
 		GameObject camera = BuildCamera("Main Camera");
 		camera.SetActive(false);
 		CameraController controller = camera.AddComponent<CameraController>();
@@ -152,7 +158,7 @@ public static class SceneLayouts {
 
 		GameObject game = new GameObject("GameInstance");
 		game.SetActive(false);
-		GameInstance instance = game.AddComponent<GameInstance>();
+		GameInstance instance = game.AddComponent<T>();
 		game.AddComponent<MeepleAnimManager>();
 		instance.Board = ScreenLayouts.Child(game.transform, "Board").AddComponent<Board>();
 		instance.AICanvas = ScriptableObject.CreateInstance<AICanvas>();

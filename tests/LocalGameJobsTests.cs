@@ -431,4 +431,34 @@ public class LocalGameJobsTests
 		W.Click(panel, "HUDPlayer_Ann_MeepleDetail");
 		Assert.False(panel.MeepleDetail.activeSelf);
 	}
+
+	[Fact]
+	public void TheTutorialPlaysMeAgainstTheTutorialRobotAndLeavesTheResumedSaveAlone()
+	{
+		Start(1);
+		WaitTurn(0);
+		W.Click(Hud, "m_QuitBtn");
+		W.Until(() => W.Open(EScreen.MainMenuScreen) && Game == null);
+		string folder = IglooSaveGameManager.Instance.SaveGamePath;
+		GameManager.Instance.ResumeLocalGame(SaveGameDataManager.ReadAll(folder).Single());
+		W.Until(() => Game != null && W.Open(EScreen.HUDScreen));
+		W.Click(Hud, "m_QuitBtn");
+		W.Until(() => W.Open(EScreen.MainMenuScreen) && Game == null);
+		string saved = SaveGameDataManager.ReadAll(folder).Single().m_Data.m_GameData;
+		GameManager.Instance.LoadTuto();
+		WaitTurn(0);
+		Assert.True(Info.IsTutorial());
+		Assert.Equal(new[] { LoginPopup.AccountName + EPlayerType.Human, "Robot" + EPlayerType.Tutorial }, Info.Players.Select(p => p.Name + p.Agent.PlayerType));
+		Assert.True(Hud.GetHUDPlayer(Info.Players[1]).EasyAIAvatar.gameObject.activeSelf);
+		TutorialLocalizationComponent tutorial = Object.FindObjectOfType<TutorialLocalizationComponent>();
+		Assert.Equal("Welcome! This short tutorial teaches you the basics.", tutorial.m_TextMeshPro.text);
+		Assert.Equal(Camera.main.transform.position, tutorial.GetComponent<TutorialCamera>().transform.position);
+		W.Click(Hud, MyTurn().name);
+		WaitTurn(2);
+		Assert.True(Info.IsTutorial());
+		W.Click(Hud, "m_QuitBtn");
+		W.Until(() => W.Open(EScreen.MainMenuScreen) && Game == null);
+		Assert.False(TutorialManager.Instance.IsRunning);
+		Assert.Equal(saved, SaveGameDataManager.ReadAll(folder).Single().m_Data.m_GameData);
+	}
 }
