@@ -13,7 +13,6 @@ namespace allalor.screenmanager {
 		public EScreen ScreenType { get; set; }
 		public EScreen ParentScreen { get; set; }
 		public object Infos { get; private set; }
-		public bool InputsLocked { get { return m_InputsLocked; } }
 
 		protected virtual void Awake() {
 			GenericEventManager events = GenericEventManager.Instance;

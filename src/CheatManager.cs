@@ -21,7 +21,6 @@ namespace Allalor.Igloo.CheatManager {
 		private readonly List<Cheat> m_Cheats = new List<Cheat>();
 
 		protected bool CheatsSearched { get; private set; }
-		public int FetchCount { get; private set; }
 
 		protected override void Init() {
 			m_KeyCheats = FindCheats();
@@ -47,7 +46,6 @@ namespace Allalor.Igloo.CheatManager {
 			m_Cheats.Clear();
 			m_Cheats.AddRange(m_KeyCheats);
 			CheatsSearched = true;
-			FetchCount++;
 		}
 
 		protected void ShowCheatsScreen() {

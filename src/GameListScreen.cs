@@ -20,8 +20,6 @@ public class GameListScreen : BaseScreen {
 	private DOWManager m_DowManager;
 	private bool m_Locked;
 
-	public GameFilter Filter { get { return m_Filter; } }
-	public bool Locked { get { return m_Locked; } }
 	public List<GameListGame> Entries { get { return new List<GameListGame>(m_Entries.Values); } }
 
 	protected override void Awake() {

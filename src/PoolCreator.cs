@@ -34,10 +34,6 @@ public class PoolCreator : MonoBehaviour {
 		}
 	}
 
-	public int FreeCount(string aName) {
-		return GetFree(aName).Count;
-	}
-
 	public GameObject GetObject(GameObject aPrefab) {
 		Stack<GameObject> free = GetFree(aPrefab.name);
 		GameObject go = null;

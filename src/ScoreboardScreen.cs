@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using allalor.screenmanager;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,10 +12,8 @@ public class ScoreboardScreen : BaseScreen {
 	public Button m_ContinueBtn;
 
 	private readonly List<CarcPlayer> m_Players = new List<CarcPlayer>();
-	private readonly List<TextMeshProUGUI> m_Totals = new List<TextMeshProUGUI>();
 
 	public List<CarcPlayer> Players { get { return m_Players; } }
-	public List<TextMeshProUGUI> Totals { get { return m_Totals; } }
 
 	protected override void Awake() {
 		base.Awake();
@@ -25,10 +22,8 @@ public class ScoreboardScreen : BaseScreen {
 
 	public void Initialize(List<CarcPlayer> aPlayers, ScoreSystem aScoreSystem) {
 		foreach (CarcPlayer player in aPlayers) {
-			TextMeshProUGUI total = ScreenLayouts.BuildScoreRow(m_Rows, player);
-			total.text = aScoreSystem.GetPlayerTotalScore(player).ToString();
+			ScreenLayouts.BuildScoreRow(m_Rows, player).text = aScoreSystem.GetPlayerTotalScore(player).ToString();
 			m_Players.Add(player);
-			m_Totals.Add(total);
 		}
 	}
 

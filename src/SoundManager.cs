@@ -14,8 +14,6 @@ public class SoundManager : MonoSingleton<SoundManager> {
 	private AudioClip m_MenuMusic;
 	private AudioClip m_InGameMusic;
 
-	public AudioClip CurrentMusic { get { return m_MusicSource.clip; } }
-
 	protected override void Init() {
 		if (m_MusicSource == null) {
 			m_MusicSource = gameObject.AddComponent<AudioSource>();

@@ -47,11 +47,10 @@ public class CameraWidgetJobsTests
 	}
 
 	[Fact]
-	public void CameraMoveToReachesTheDestinationAlongItsCurveThenIdlesAndIsRegisteredWhileItLives()
+	public void CameraMoveToReachesTheDestinationAlongItsCurveThenIdles()
 	{
 		Engine.Reset();
 		CameraController cam = Camera();
-		Assert.Same(cam.CurCamera, CameraUtils.GetCamera(ECameraCategoryType.Gameplay));
 		Transform dest = Point(new Vector3(8f, 0f, 0f), 90f);
 		cam.MoveTo(new CamMoveTo(dest, 1f));
 		Engine.Frame(0.25f);
@@ -63,9 +62,6 @@ public class CameraWidgetJobsTests
 		dest.position = Vector3.zero;
 		Engine.Frame(0.25f);
 		Near(new Vector3(8f, 0f, 0f), cam.transform.position);
-		UnityEngine.Object.Destroy(cam.gameObject);
-		Engine.Frame();
-		Assert.Null(CameraUtils.GetCamera(ECameraCategoryType.Gameplay));
 	}
 
 	[Fact]

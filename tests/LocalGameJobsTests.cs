@@ -24,7 +24,7 @@ public class LocalGameJobsTests
 		Info.AddPlayer(new CarcPlayer("Ann", 0, new HumanAgent()));
 		for (int i = 1; i <= aAIs; i++)
 			Info.AddPlayer(new CarcPlayer("AI" + i, i, new AIAgent((EAILevel)(i % 3))));
-		IglooSaveGameManager.Instance.CurrentSaveGame = IglooSaveGameManager.Instance.CreateNewSaveGameName();
+		IglooSaveGameManager.Instance.CurrentSaveGame = "Save";
 		GameManager.Instance.LoadGame();
 	}
 
@@ -79,12 +79,13 @@ public class LocalGameJobsTests
 		List<Tile> pile = TileManager.Instance.TilesLeft;
 		Assert.Contains(pile, t => t.m_Version == EGameVersion.Abbot);
 		Assert.DoesNotContain(pile, t => t.m_Version == EGameVersion.BigMeeple);
-		Assert.Equal(new[] { "Ann", "AI1", "AI2" }, Hud.Panels.Select(p => p.Name[0].text));
-		Assert.All(Hud.Panels, p => Assert.Equal(p.Player.PlayerColor, p.FlagImage.color));
-		Assert.All(Hud.Panels, p => Assert.Equal("8", p.MeepleNumberTxt.text));
-		Assert.All(Hud.Panels, p => Assert.Equal("0", p.PointsNumberTxt.text));
+		HUDPlayer[] panels = Hud.GetComponentsInChildren<HUDPlayer>();
+		Assert.Equal(new[] { "Ann", "AI1", "AI2" }, panels.Select(p => p.Name[0].text));
+		Assert.All(panels, p => Assert.Equal(p.Player.PlayerColor, p.FlagImage.color));
+		Assert.All(panels, p => Assert.Equal("8", p.MeepleNumberTxt.text));
+		Assert.All(panels, p => Assert.Equal("0", p.PointsNumberTxt.text));
 		Assert.Equal(new[] { "GameBegins" }, Sfx());
-		Assert.Equal("InGameMusic", SoundManager.Instance.CurrentMusic.name);
+		Assert.Equal("InGameMusic", SoundManager.Instance.m_MusicSource.clip.name);
 		Assert.True(SoundManager.Instance.m_MusicSource.isPlaying);
 	}
 
@@ -95,7 +96,7 @@ public class LocalGameJobsTests
 		WaitTurn(0);
 		AnnPlays();
 		GameManager.Instance.SaveLocalGame();
-		SaveGameDataManager.SaveGameStruct save = IglooSaveGameManager.Instance.GetLocalSaveGames().Single();
+		SaveGameDataManager.SaveGameStruct save = SaveGameDataManager.ReadAll(IglooSaveGameManager.Instance.SaveGamePath).Single();
 		string before = string.Join(";", Info.Players.Select(p => p.Name + p.Agent.PlayerType + p.MeeplesOnBoard.Count + p.Score));
 		int tiles = Game.Board.BoardState.TileCount;
 		GameInstance old = Game;
@@ -169,9 +170,7 @@ public class LocalGameJobsTests
 		ContinueTo(EScreen.AchievementUnlockedScreen);
 		Assert.Contains("HUNDRED_POINTS", W.Text(W.Screen<AchievementUnlockedScreen>(EScreen.AchievementUnlockedScreen)));
 		ContinueTo(EScreen.ScoreboardScreen);
-		ScoreboardScreen board = W.Screen<ScoreboardScreen>(EScreen.ScoreboardScreen);
-		Assert.Equal(new[] { "Ann", "AI2", "AI1" }, board.Players.Select(p => p.Name));
-		Assert.Equal(new[] { "12", "9", "5" }, board.Totals.Select(t => t.text));
+		Assert.StartsWith("Ann\n12\nAI2\n9\nAI1\n5\n", W.Text(W.Screen<ScoreboardScreen>(EScreen.ScoreboardScreen)));
 	}
 
 	[Fact]
@@ -206,8 +205,7 @@ public class LocalGameJobsTests
 			Put(ann, city, EMeepleType.Follower),
 			Put(ann, Root(ERegionType.Field), EMeepleType.Follower),
 			Put(bob, Root(ERegionType.Road), EMeepleType.Follower) };
-		int free = GameManager.Instance.PoolCreatorGame.FreeCount(Board.MEEPLE_OBJECT);
-		GameObject first = meeples[0].MeepleObject;
+		GameObject[] objects = meeples.Select(m => m.MeepleObject).ToArray();
 		Game.ClearRegionToAnimClose();
 		foreach (MeepleData meeple in meeples)
 			Game.AddRegionToAnimClose(meeple, city);
@@ -220,14 +218,14 @@ public class LocalGameJobsTests
 			Vector3 at = GameManager.Instance.CamTarget.transform.position;
 			if (camera.Count == 0 || camera.Last() != at)
 				camera.Add(at);
-			risen = Mathf.Max(risen, first.transform.position.y);
+			risen = Mathf.Max(risen, objects[0].transform.position.y);
 			return done;
 		});
 		Assert.Equal(meeples.Select(m => m.MeepleSlot.position), camera.Skip(camera.Count - 3));
 		Assert.True(risen > 5f);
 		Assert.Equal(new[] { 1, 0 }, city.ShownPoints);
 		Assert.All(meeples, m => Assert.Null(m.MeepleObject));
-		Assert.Equal(free + 3, GameManager.Instance.PoolCreatorGame.FreeCount(Board.MEEPLE_OBJECT));
+		Assert.All(objects, o => Assert.True(!o.activeSelf && o.transform.parent == GameManager.Instance.PoolCreatorGame.transform));
 		Assert.Equal("7", Hud.GetHUDPlayer(ann).MeepleNumberTxt.text);
 		Assert.Equal(7, bob.MeeplesLeft[EMeepleType.Follower]);
 		Assert.Equal(2, Sfx().Count(s => s == "FeatureCompleted"));

@@ -38,7 +38,7 @@ public class MainMenuJobsTests
 		W.Boot(aBeforeMenu: () => ScreenManager.Instance.AttachScreen(EScreen.OptionMenu));
 		Assert.True(W.Open(EScreen.BackGround));
 		Assert.False(W.Open(EScreen.OptionMenu));
-		Assert.Equal("MenuMusic", SoundManager.Instance.CurrentMusic.name);
+		Assert.Equal("MenuMusic", SoundManager.Instance.m_MusicSource.clip.name);
 		Assert.True(SoundManager.Instance.m_MusicSource.isPlaying);
 		Assert.False(Menu.m_ResumeBtn.interactable);
 		Assert.Equal(string.Empty, Label(Menu.m_ResumeGameCount));
@@ -107,10 +107,12 @@ public class MainMenuJobsTests
 		W.Click(Menu, "OnShopClick");
 		Assert.Contains("No internet connection", Popup.Content);
 		Assert.False(W.Open(EScreen.ShopScreen));
-		Assert.True(Menu.InputsLocked);
+		W.Click(Menu, "OnLocalClick");
+		Assert.False(W.Open(EScreen.LocalMenuScreen));
 		W.Click(Popup, "Btn_Ok");
-		Assert.False(Menu.InputsLocked);
 		Assert.Null(Popup);
+		W.Click(Menu, "OnLocalClick");
+		Assert.True(W.Open(EScreen.LocalMenuScreen));
 	}
 
 	[Fact]
@@ -141,7 +143,8 @@ public class MainMenuJobsTests
 			W.Frames(1);
 			Assert.Contains("new version", Popup.Content);
 			Assert.False(W.Open(EScreen.LoginPopup));
-			Assert.False(Menu.InputsLocked);
+			W.Click(Menu, "OnLocalClick");
+			Assert.True(W.Open(EScreen.LocalMenuScreen));
 		}
 		W.Boot(aBeforeMenu: () => Me());
 		OnlineServer.Current.Reachable = false;

@@ -75,13 +75,14 @@ public class OnlineJobsTests
 		Me.karma = 50;
 		ServerGame plain = Open(Conf(), Ann);
 		ServerGame wanted = Open(Conf(3, true, true, 40, 3), Ann);
+		ServerGame noAbbot = Open(Conf(3, true, true, 40), Ann);
 		GameListScreen list = OpenList();
 		GameFilterScreen filter = Filter(list, "OnMaxPlayerClick", "OnMaxPlayerClick", "OnBotHotSwapClick", "OnRankedGameClick", "OnMinimumKarmaClick", "OnMinimumKarmaClick", "Expansion_Abbot");
 		Assert.Contains("\n3\nYes\nYes\n40\n", TestWorld.Text(filter));
 		TestWorld.Click(filter, "OnDoneClick");
 		Assert.False(Is(EScreen.GameFilterScreen));
-		Assert.True(list.Filter.m_GameExpansion.HasFlag((int)EGameVersion.Abbot));
 		Assert.False(Entry(list, plain).gameObject.activeSelf);
+		Assert.False(Entry(list, noAbbot).gameObject.activeSelf);
 		Assert.True(Entry(list, wanted).gameObject.activeSelf);
 	}
 
@@ -98,8 +99,9 @@ public class OnlineJobsTests
 		Assert.Equal("Any", filter.m_MaxPlayerCountText.text);
 		Assert.Equal("No", filter.m_RankedGameText.text);
 		TestWorld.Click(filter, "OnBackClick");
-		Assert.Equal(0, list.Filter.m_RankedGame);
-		filter = Filter(list, "OnBotHotSwapClick", "Expansion_Lakes", "OnResetAllFilterClick");
+		filter = Filter(list, "OnBotHotSwapClick", "Expansion_Lakes");
+		Assert.Equal("Any", filter.m_RankedGameText.text);
+		TestWorld.Click(filter, "OnResetAllFilterClick");
 		Assert.Equal("Any", filter.m_RobotHotSwapText.text);
 		Assert.DoesNotContain(filter.ExpansionScripts, s => s.Selected);
 		TestWorld.Click(filter, "OnBotHotSwapClick");
@@ -153,7 +155,7 @@ public class OnlineJobsTests
 		TestWorld.Click(entry, "OnJoinClick");
 		TestWorld.Frames(1);
 		Assert.Contains("cannot be joined", Popup());
-		Assert.False(list.Locked);
+		Assert.True(list.m_FilterBtn.interactable);
 		Assert.True(entry.m_JoinBtn.interactable);
 		S.Reachable = false;
 		S.DisconnectAll();
@@ -325,7 +327,7 @@ public class OnlineJobsTests
 		TestWorld.Until(() => GM.Game == null && Is(EScreen.MainMenuScreen));
 		GM.GameInfo.AddPlayer(new CarcPlayer("Ann", 1, new HumanAgent()));
 		GM.GameInfo.AddPlayer(new CarcPlayer("Bob", 2, new HumanAgent()));
-		IglooSaveGameManager.Instance.CurrentSaveGame = IglooSaveGameManager.Instance.CreateNewSaveGameName();
+		IglooSaveGameManager.Instance.CurrentSaveGame = "Save";
 		GM.LoadGame();
 		TestWorld.Until(() => GM.Game != null && GM.Game.GameStarted);
 		GM.ProcessErrorDuringMatch();

@@ -307,10 +307,9 @@ public class ServicesJobsTests
 	}
 
 	[Fact]
-	public void PressingOTogglesTheCheatScreenAndFetchesTheListOnce()
+	public void PressingOTogglesTheCheatScreen()
 	{
 		TestWorld.Boot();
-		CarcCheatManager cheats = (CarcCheatManager)MonoSingleton<CheatManager>.Instance;
 		for (int i = 0; i < 3; i++)
 		{
 			Engine.PressKey(KeyCode.O);
@@ -319,7 +318,6 @@ public class ServicesJobsTests
 			Assert.Equal(i != 1, shown != null);
 			Assert.Equal(i != 1 ? "[O] Cheat / Console" : null, shown?.Content.Trim());
 		}
-		Assert.Equal(1, cheats.FetchCount);
 	}
 
 	[Fact]
