@@ -99,11 +99,6 @@ public class Board : MonoBehaviour
 			tileObject.transform.position = new Vector3(aX * TILE_SIZE, 0f, aY * TILE_SIZE);
 			tileObject.transform.rotation = Quaternion.Euler(0f, 90f * aRotation, 0f);
 			m_TileObjects[(aX, aY)] = tileObject;
-			if (MonoSingleton<DebugRegionManager>.IsInstantiated)
-			{
-				foreach (Region region in m_BoardState.GetTile(aX, aY).Regions)
-					MonoSingleton<DebugRegionManager>.Instance.Track(region.Root);
-			}
 		}
 		return closed;
 	}

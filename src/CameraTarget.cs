@@ -16,14 +16,12 @@ public class CameraTarget : MonoBehaviour
 	private Action m_OnArrived;
 	private float m_MoveTimer;
 
-	public bool UserInputEnabled { get; private set; }
 	public bool IsAutoMoving { get; private set; }
 
 	public bool IsBirdView => m_CameraController != null && m_CameraController.m_IsInBirdView;
 
 	private void Awake()
 	{
-		UserInputEnabled = true;
 		GameManager manager = MonoSingleton<GameManager>.Instance;
 		if (manager != null)
 			manager.CamTarget = this;
@@ -70,6 +68,5 @@ public class CameraTarget : MonoBehaviour
 
 	public void DisableUserInput()
 	{
-		UserInputEnabled = false;
 	}
 }

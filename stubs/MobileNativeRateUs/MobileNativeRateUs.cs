@@ -30,7 +30,6 @@ public class MobileNativeRateUs
 	public string no { get; set; }
 	public string appleId { get; private set; }
 	public string androidAppUrl { get; private set; }
-	public bool IsShown => m_Shown;
 	public event Action<MNDialogResult> OnComplete;
 
 	public void SetAppleId(string id) => appleId = id;

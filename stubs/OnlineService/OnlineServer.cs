@@ -52,7 +52,6 @@ namespace com.zenmerix.server
 		private long m_NextGame;
 
 		public int OnlinePlayerCount { get { return Accounts.FindAll(a => a.Online).Count; } }
-		public IList<ServerConnection> Connections { get { return m_Connections.AsReadOnly(); } }
 
 		/// <summary>Adds an account; its ids are given by the server (w_w_w_id = 1000 + id).</summary>
 		public Player AddAccount(string aName, string aPassword)

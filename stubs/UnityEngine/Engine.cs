@@ -451,12 +451,11 @@ namespace UnityEngine
 		internal static double timeAsDouble => s_Time;
 		public static float unscaledTime => (float)s_Unscaled;
 		public static int frameCount { get; private set; }
-		public static float timeScale { get; set; } = 1f;
 
 		internal static void Advance(float dt)
 		{
 			unscaledDeltaTime = dt;
-			deltaTime = dt * timeScale;
+			deltaTime = dt;
 			s_Time += deltaTime;
 			s_Unscaled += dt;
 			frameCount++;
@@ -467,7 +466,6 @@ namespace UnityEngine
 			s_Time = s_Unscaled = 0;
 			deltaTime = unscaledDeltaTime = 0f;
 			frameCount = 0;
-			timeScale = 1f;
 		}
 	}
 

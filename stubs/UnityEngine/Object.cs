@@ -247,22 +247,12 @@ namespace UnityEngine
 	{
 		internal RectTransform() { }
 
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 
-		public Rect rect
-		{
-			get
-			{
-				var s = sizeDelta;
-				if (m_Parent is RectTransform p) s += Vector2.Scale(p.rect.size, anchorMax - anchorMin);
-				return new Rect(-pivot.x * s.x, -pivot.y * s.y, s.x, s.y);
-			}
-		}
+		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 	}
 
 	public class ScriptableObject : Object

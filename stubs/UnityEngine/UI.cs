@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's UI, UnityEvents and pointer-event interfaces: components keep their state; nothing is drawn.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -97,12 +96,11 @@ namespace UnityEngine.UI
 		string m_Text = "";
 		public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
 		public int fontSize { get; set; } = 14;
-		public float lineSpacing { get; set; } = 1f;
 		public virtual float minWidth => 0f;
 		public virtual float preferredWidth => m_Text.Split('\n').Max(l => l.Length) * fontSize * 0.5f;
 		public virtual float flexibleWidth => -1f;
 		public virtual float minHeight => 0f;
-		public virtual float preferredHeight => m_Text.Length == 0 ? 0f : m_Text.Split('\n').Length * fontSize * lineSpacing;
+		public virtual float preferredHeight => m_Text.Length == 0 ? 0f : m_Text.Split('\n').Length * fontSize;
 		public virtual float flexibleHeight => -1f;
 		public virtual int layoutPriority => 0;
 		public virtual void CalculateLayoutInputHorizontal() { }
@@ -134,19 +132,15 @@ namespace UnityEngine.UI
 	{
 		public class SliderEvent : UnityEvent<float> { }
 
-		float m_Value, m_MinValue, m_MaxValue = 1f;
+		float m_Value;
 		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-		public bool wholeNumbers { get; set; }
-		public float minValue { get => m_MinValue; set { m_MinValue = value; this.value = m_Value; } }
-		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
 
 		public virtual float value
 		{
 			get => m_Value;
 			set
 			{
-				float v = Mathf.Clamp(value, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-				if (wholeNumbers) v = Mathf.Round(v);
+				float v = Mathf.Clamp01(value);
 				if (v == m_Value) return;
 				m_Value = v;
 				onValueChanged.Invoke(v);
@@ -162,10 +156,7 @@ namespace UnityEngine.UI
 		Vector2 m_Normalized = new Vector2(0f, 1f);
 		public RectTransform content { get; set; }
 		public RectTransform viewport { get; set; }
-		public bool horizontal { get; set; } = true;
-		public bool vertical { get; set; } = true;
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-		public float horizontalNormalizedPosition { get => Get(0); set { Set(0, value); } }
 		public float verticalNormalizedPosition { get => Get(1); set { Set(1, value); } }
 
 		public Vector2 normalizedPosition
