@@ -16,11 +16,11 @@ public class AutoLocalizationTMP : MonoBehaviour
 	private object[] m_Args;
 	private ELocalizationSections.ESections m_Section;
 
-	public void SetNewKey(string key, object[] args, ELocalizationSections.ESections section)
+	public void SetNewKey(string aKey, object[] aArgs, ELocalizationSections.ESections aSection)
 	{
-		m_Key = key ?? string.Empty;
-		m_Args = args;
-		m_Section = section;
+		m_Key = aKey ?? string.Empty;
+		m_Args = aArgs;
+		m_Section = aSection;
 		Refresh();
 	}
 

@@ -26,8 +26,6 @@ public class BoardState
 
 	public int TileCount => m_Placements.Count;
 
-
-
 	public PlacedTile GetTile(int aX, int aY)
 	{
 		PlacedTile tile;

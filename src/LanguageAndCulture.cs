@@ -11,10 +11,10 @@ namespace frima.localization.driver
 		public string TwoLetterCode { get; private set; }
 		public CultureInfo Culture { get; private set; }
 
-		public LanguageAndCulture(string twoLetterCode, CultureInfo culture)
+		public LanguageAndCulture(string aTwoLetterCode, CultureInfo aCulture)
 		{
-			TwoLetterCode = twoLetterCode;
-			Culture = culture;
+			TwoLetterCode = aTwoLetterCode;
+			Culture = aCulture;
 		}
 
 		public override string ToString()

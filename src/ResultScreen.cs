@@ -19,7 +19,6 @@ public class ResultScreen : BaseScreen {
 
 	private readonly List<TextMeshProUGUI> m_Points = new List<TextMeshProUGUI>();
 
-
 	protected override void Awake() {
 		base.Awake();
 		m_SkipBtn.onClick.AddListener(OnSkipClick);

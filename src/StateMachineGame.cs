@@ -13,7 +13,6 @@ public class StateMachineGame {
 	private CAM_STATE m_Current;
 	private float m_EnterTime;
 
-
 	/// <summary>
 	/// Seconds since the current state was entered.
 	/// </summary>

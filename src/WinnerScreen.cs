@@ -13,7 +13,6 @@ public class WinnerScreen : BaseScreen {
 
 	private List<CarcPlayer> m_Winners = new List<CarcPlayer>();
 
-
 	protected override void Awake() {
 		base.Awake();
 		m_ContinueBtn.onClick.AddListener(Close);

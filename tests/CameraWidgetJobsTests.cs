@@ -320,10 +320,11 @@ public class CameraWidgetJobsTests
 	{
 		Engine.Reset();
 		Text text = Make<Text>("Text", t => t.text = "a\nb");
+		var preferred = (text.preferredHeight, text.preferredHeight, text.preferredWidth);
 		LayoutElementConstraint constraint = Make<LayoutElementConstraint>("Constraint", c => c.m_Target = text);
-		Assert.Equal((28f, 28f, 7f), (constraint.minHeight, constraint.preferredHeight, constraint.preferredWidth));
+		Assert.Equal(preferred, (constraint.minHeight, constraint.preferredHeight, constraint.preferredWidth));
 		LayoutElementDummy dummy = Make<LayoutElementDummy>("Dummy", d => d.m_Target = text);
-		Assert.Equal((28f, 28f, 7f), (dummy.minHeight, dummy.preferredHeight, dummy.preferredWidth));
+		Assert.Equal(preferred, (dummy.minHeight, dummy.preferredHeight, dummy.preferredWidth));
 		Assert.False(text.gameObject.activeSelf);
 		dummy.gameObject.SetActive(false);
 		Assert.True(text.gameObject.activeSelf);

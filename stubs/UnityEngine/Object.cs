@@ -226,7 +226,6 @@ namespace UnityEngine
 			Engine.Refresh(m_GameObject);
 		}
 
-
 		public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
 
 		public Vector3 position
