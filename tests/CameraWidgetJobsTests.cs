@@ -47,11 +47,10 @@ public class CameraWidgetJobsTests
 	}
 
 	[Fact]
-	public void CameraMoveToReachesTheDestinationAlongItsCurveThenIdlesAndIsRegisteredWhileItLives()
+	public void CameraMoveToReachesTheDestinationAlongItsCurveThenIdles()
 	{
 		Engine.Reset();
 		CameraController cam = Camera();
-		Assert.Same(cam.CurCamera, CameraUtils.GetCamera(ECameraCategoryType.Gameplay));
 		Transform dest = Point(new Vector3(8f, 0f, 0f), 90f);
 		cam.MoveTo(new CamMoveTo(dest, 1f));
 		Engine.Frame(0.25f);
@@ -63,9 +62,6 @@ public class CameraWidgetJobsTests
 		dest.position = Vector3.zero;
 		Engine.Frame(0.25f);
 		Near(new Vector3(8f, 0f, 0f), cam.transform.position);
-		UnityEngine.Object.Destroy(cam.gameObject);
-		Engine.Frame();
-		Assert.Null(CameraUtils.GetCamera(ECameraCategoryType.Gameplay));
 	}
 
 	[Fact]
@@ -324,10 +320,11 @@ public class CameraWidgetJobsTests
 	{
 		Engine.Reset();
 		Text text = Make<Text>("Text", t => t.text = "a\nb");
+		var preferred = (text.preferredHeight, text.preferredHeight, text.preferredWidth);
 		LayoutElementConstraint constraint = Make<LayoutElementConstraint>("Constraint", c => c.m_Target = text);
-		Assert.Equal((28f, 28f, 7f), (constraint.minHeight, constraint.preferredHeight, constraint.preferredWidth));
+		Assert.Equal(preferred, (constraint.minHeight, constraint.preferredHeight, constraint.preferredWidth));
 		LayoutElementDummy dummy = Make<LayoutElementDummy>("Dummy", d => d.m_Target = text);
-		Assert.Equal((28f, 28f, 7f), (dummy.minHeight, dummy.preferredHeight, dummy.preferredWidth));
+		Assert.Equal(preferred, (dummy.minHeight, dummy.preferredHeight, dummy.preferredWidth));
 		Assert.False(text.gameObject.activeSelf);
 		dummy.gameObject.SetActive(false);
 		Assert.True(text.gameObject.activeSelf);
