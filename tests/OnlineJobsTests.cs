@@ -372,9 +372,7 @@ public partial class OnlineJobsTests
 	/// <summary>A second client of the server stand-in, signed in and in the game.</summary>
 	static ServerConnection Client(string aName, string aPassword, ServerGame aGame)
 	{
-		ServerConnection client = new ServerConnection();
-		client.Connect(aName, aPassword);
-		client.Poll();
+		ServerConnection client = Client(aName, aPassword);
 		client.SwitchedToGameRequest(aGame.Id);
 		return client;
 	}
