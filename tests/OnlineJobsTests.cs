@@ -116,6 +116,8 @@ public partial class OnlineJobsTests
 		GameFilter kept = (GameFilter)((object[])infos[1])[1];
 		Assert.Equal(1, kept.m_RobotHotSwap);
 		Assert.True(kept.m_GameExpansion.HasFlag((int)EGameVersion.Abbot));
+		TestWorld.Click(TestWorld.Screen<BaseScreen>(EScreen.StoreProductScreen), "OnBackClick");
+		Assert.Equal("Yes", Filter(list).m_RobotHotSwapText.text);
 	}
 
 	[Fact]
