@@ -29,8 +29,6 @@ public class HUDScreen : BaseScreen {
 	private int m_Rotation;
 	private int m_Feature;
 
-	public List<HUDPlayer> Panels { get { return m_Panels; } }
-
 	protected override void Awake() {
 		base.Awake();
 		m_EndPanel.SetActive(false);
