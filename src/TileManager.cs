@@ -57,7 +57,8 @@ public class TileManager : MonoSingleton<TileManager>
 	}
 
 	/// <summary>
-	/// Builds the pile from every loaded set, in version order, shuffled when asked.
+	/// Builds the pile from every loaded set, in version order, shuffled when asked; an online game's
+	/// pile is shuffled from its game id, so every player's device deals the same one.
 	/// </summary>
 	public void SetTypeTileLeft(bool aShuffle)
 	{
@@ -73,7 +74,9 @@ public class TileManager : MonoSingleton<TileManager>
 			m_TilesLeft.RemoveAt(0);
 		if (!aShuffle)
 			return;
-		System.Random random = m_RandomSeed != 0 ? new System.Random(m_RandomSeed) : new System.Random();
+		CarcGameInfo info = MonoSingleton<GameManager>.Instance.GameInfo;
+		int seed = m_RandomSeed != 0 || !info.IsOnline ? m_RandomSeed : MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.CurrentGameDetails.game_id.GetHashCode();
+		System.Random random = seed != 0 ? new System.Random(seed) : new System.Random();
 		for (int i = m_TilesLeft.Count - 1; i > 0; --i)
 		{
 			int j = random.Next(i + 1);

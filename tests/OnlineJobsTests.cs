@@ -408,6 +408,9 @@ public partial class OnlineJobsTests
 		List<GameEvent> annHears = new List<GameEvent>();
 		ann.MoveEvent += (id, player, move) => annHears.Add(JsonConvert.DeserializeObject<GameEvent>(move));
 		GameInstance match = Resume(game);
+		List<string> dealt = TileManager.Instance.GetTilesLeftIds();
+		match = Resume(game);
+		Assert.Equal(dealt, TileManager.Instance.GetTilesLeftIds());
 		GameEvent annMove = match.Board.BoardState.GetValidPlacements(match.GameFlow.CurrentTile)[0];
 		ann.SendMove(game.Id, JsonConvert.SerializeObject(annMove), null);
 		TestWorld.Until(() => match.Board.BoardState.TileCount == 2 && match.GameFlow.Phase == GameFlow.EGamePhase.PlayTurn);
