@@ -99,6 +99,8 @@ public class GameFlow
 		List<Region> closed = game.Board.PlaceTile(CurrentTile, move.X, move.Y, move.Rotation);
 		if (move.Feature >= 0 && game.Board.PlaceMeeple(player, move.X, move.Y, move.Feature, move.MeepleType) == null)
 			move.Feature = -1;
+		if (game.RegionViewerActive)
+			game.RefreshRegionViewer();
 		aInfo.CarcGameState.RecordMove(move, true);
 		CurrentTile = null;
 

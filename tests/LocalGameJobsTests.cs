@@ -414,12 +414,25 @@ public class LocalGameJobsTests
 	public void TheHudSwitchesShowTheFieldsOwnersAndAPanelsMeepleDetail()
 	{
 		Start(1);
+		W.Until(() => TileManager.Instance.StartTile != null);
+		List<Tile> cloisters = TileManager.Instance.TilesLeft.FindAll(t => t.m_Edges == "FFFF" && t.m_Cloister);
+		TileManager.Instance.TilesLeft.Remove(cloisters[0]);
+		TileManager.Instance.TilesLeft.Insert(0, cloisters[0]);
 		WaitTurn(0);
-		Region field = Root(ERegionType.Field);
-		Put(Info.Players[0], field, EMeepleType.Follower);
+		// Ann's field of the start tile, and AI1's two fields either side of the cell south of it.
+		Put(Info.Players[0], Root(ERegionType.Field), EMeepleType.Follower);
+		for (int x = -1; x <= 1; x += 2)
+		{
+			Game.Board.PlaceTile(TileManager.Instance.TakeTile(cloisters[x + 2].m_Id), x, -1, 0);
+			Put(Info.Players[1], Game.Board.BoardState.GetRegion(x, -1, 0), EMeepleType.Follower);
+		}
 		W.Click(Hud, "m_RegionViewerBtn");
+		Region field = Game.Board.BoardState.GetRegion(0, 0, 2);
 		Assert.True(field.ViewerActive);
 		Assert.Equal(Info.Players[0].PlayerColor, field.ViewerColor);
+		W.Click(Hud, "Cell 0,-1");
+		field = Game.Board.BoardState.GetRegion(0, 0, 2);
+		Assert.Equal(Info.Players[1].PlayerColor, field.ViewerColor);
 		W.Click(Hud, "m_RegionViewerBtn");
 		Assert.False(field.ViewerActive);
 		HUDPlayer panel = Hud.GetHUDPlayer(Info.Players[0]);
