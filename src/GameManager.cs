@@ -383,8 +383,6 @@ public class GameManager : MonoSingleton<GameManager> {
 		// first, or by CleanPrivateListener.
 		MonoSingleton<GenericEventManager>.Instance.AddListener<com.zenmerix.Player>(EGlobalEvent.OnPlayerJoinedLobby, OnPlayerJoinedPrivateSucess);
 		MonoSingleton<GenericEventManager>.Instance.AddListener<com.zenmerix.async.LobbyJoinDeniedRequest.JoinError>(EGlobalEvent.OnPlayerJoinLobbyDenied, OnPlayerJoinedPrivateFailed);
-		// Joined or denied, a later invitation to this game shows again.
-		MonoSingleton<NordadexManager>.Instance.DowManager.RemoveInviteGameFromListDisplayedPopup(aGameId);
 		// Remove other popup
 		List<EScreen> listScreen = new List<EScreen>() { EScreen.NotificationScreen };
 		ScreenManager.Instance.RemoveAllScreen(listScreen);
@@ -775,7 +773,6 @@ public class GameManager : MonoSingleton<GameManager> {
 	public void CancelAllPendingInvitePopup() {
 		List<BaseScreen> listScreen = ScreenManager.Instance.GetScreens(EScreen.InvitePopup);
 		for (int i = 0; i < listScreen.Count; ++i) {
-			MonoSingleton<NordadexManager>.Instance.DowManager.RemoveInviteGameFromListDisplayedPopup(listScreen[i].GetComponent<InvitationPopup>().GameId);
 			listScreen[i].Close();
 		}
 	}

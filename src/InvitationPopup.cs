@@ -23,6 +23,14 @@ public class InvitationPopup : BaseScreen {
 		m_DeclineBtn.onClick.AddListener(OnDeclineClick);
 	}
 
+	/// <summary>However the popup goes, a later invitation to its game shows again.</summary>
+	protected override void OnDestroy() {
+		base.OnDestroy();
+		if (MonoSingleton<NordadexManager>.IsInstantiated) {
+			MonoSingleton<NordadexManager>.Instance.DowManager.RemoveInviteGameFromListDisplayedPopup(GameId);
+		}
+	}
+
 	public void SetGameDetails(GameConfiguration aConfiguration, string aInvitedBy, long aGameId, int aPlayerCount) {
 		GameId = aGameId;
 		m_InvitedByText.text = aInvitedBy;

@@ -72,17 +72,20 @@ public partial class OnlineJobsTests
 	}
 
 	[Fact]
-	public void AnInvitationDeniedOnAcceptOrCancelledShowsAgainWhenItComesAgain()
+	public void AnInvitationDeniedOnAcceptRemovedByAnotherAcceptOrCancelledShowsAgainWhenItComesAgain()
 	{
 		Boot();
 		ServerGame denied = Open(Conf(aPrivate: true), Ann), cancelled = Open(Conf(aPrivate: true), Ann);
 		denied.DenyJoin = LobbyJoinDeniedRequest.JoinError.GameNotFound;
+		S.Invite(cancelled.Id, Ann, Me);
 		S.Invite(denied.Id, Ann, Me);
 		Accept();
-		Assert.False(Is(EScreen.LobbyPrivate));
+		Assert.False(Is(EScreen.LobbyPrivate) || Is(EScreen.InvitePopup));
 		S.Invite(cancelled.Id, Ann, Me);
 		TestWorld.Frames(3);
+		Assert.Equal(cancelled.Id, TestWorld.Screen<InvitationPopup>(EScreen.InvitePopup).GameId);
 		GM.CancelAllPendingInvitePopup();
+		TestWorld.Frames(1);
 		S.Invite(denied.Id, Ann, Me);
 		S.Invite(cancelled.Id, Ann, Me);
 		TestWorld.Frames(3);
