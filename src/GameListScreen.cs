@@ -108,7 +108,7 @@ public class GameListScreen : BaseScreen {
 			}
 			GameListGame entry;
 			if (!m_Entries.TryGetValue(game.game_id, out entry)) {
-				entry = ScreenLayouts.BuildGameListGame(m_Content);
+				entry = ScreenLayouts.BuildGameListGame(m_Content, game.game_id);
 				entry.ParentScreen = this;
 				m_Entries[game.game_id] = entry;
 			}

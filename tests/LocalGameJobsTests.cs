@@ -167,9 +167,9 @@ public class LocalGameJobsTests
 		Assert.Equal("Ann", W.Screen<WinnerScreen>(EScreen.VictoryScreenSolo).m_WinnersText.text);
 		Assert.Equal("victory", Reason());
 		ContinueTo(EScreen.AchievementUnlockedScreen);
-		Assert.Contains("FIRST_GAME", W.Text(W.Screen<AchievementUnlockedScreen>(EScreen.AchievementUnlockedScreen)));
+		Assert.Contains("First game", W.Text(W.Screen<AchievementUnlockedScreen>(EScreen.AchievementUnlockedScreen)));
 		ContinueTo(EScreen.AchievementUnlockedScreen);
-		Assert.Contains("HUNDRED_POINTS", W.Text(W.Screen<AchievementUnlockedScreen>(EScreen.AchievementUnlockedScreen)));
+		Assert.Contains("A hundred points", W.Text(W.Screen<AchievementUnlockedScreen>(EScreen.AchievementUnlockedScreen)));
 		ContinueTo(EScreen.ScoreboardScreen);
 		Assert.StartsWith("Ann\n12\nAI2\n9\nAI1\n5\n", W.Text(W.Screen<ScoreboardScreen>(EScreen.ScoreboardScreen)));
 	}
@@ -456,7 +456,8 @@ public class LocalGameJobsTests
 		W.Click(Hud, "m_QuitBtn");
 		W.Until(() => W.Open(EScreen.MainMenuScreen) && Game == null);
 		string saved = SaveGameDataManager.ReadAll(folder).Single().m_Data.m_GameData;
-		GameManager.Instance.LoadTuto();
+		W.Click(W.Screen<MainMenuScreen>(EScreen.MainMenuScreen), "OnOptionClick");
+		W.Click(W.Screen<OptionMenu>(EScreen.OptionMenu), "OnTutorialClick");
 		WaitTurn(0);
 		Assert.True(Info.IsTutorial());
 		Assert.Equal(new[] { LoginPopup.AccountName + EPlayerType.Human, "Robot" + EPlayerType.Tutorial }, Info.Players.Select(p => p.Name + p.Agent.PlayerType));

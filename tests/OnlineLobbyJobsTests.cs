@@ -56,7 +56,7 @@ public partial class OnlineJobsTests
 
 		Boot(false);
 		game = Open(Conf(4), Ann);
-		TestWorld.Click(Entry(OpenList(), game), "OnJoinClick");
+		TestWorld.Click(OpenList(), "OnJoinClick_" + game.Id);
 		TestWorld.Frames(2);
 		lobby = TestWorld.Screen<MatchmakingLobbyScreen>(EScreen.WaitingRoomScreen);
 		ServerConnection bob = Client("Bob", "b");
@@ -101,8 +101,8 @@ public partial class OnlineJobsTests
 		GameListScreen list = OpenList();
 		Assert.Equal(new[] { "Ann's game", "Bob's game", "Ann's game" }, list.Entries.Select(e => e.m_GameNameText.text));
 		Assert.False(Entry(list, S.Games[3]).m_JoinBtn.interactable);
-		TestWorld.Click(Entry(list, S.Games[1]), "OnJoinClick");
-		TestWorld.Until(() => GM.Game != null && Is(EScreen.HUDScreen));
-		Assert.Equal(new[] { "Ann", Me.name }, GM.GameInfo.Players.Select(p => p.Name));
+		TestWorld.Click(list, "OnJoinClick_" + S.Games[2].Id);
+		TestWorld.Frames(2);
+		Assert.Equal("Bob," + Me.name + ",-", Seats(TestWorld.Screen<MatchmakingLobbyScreen>(EScreen.WaitingRoomScreen)));
 	}
 }
