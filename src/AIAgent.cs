@@ -32,7 +32,10 @@ public class AIAgent : Agent
 			moves = moves.FindAll(m => aBoard.CountNeighbours(m.X, m.Y) == best);
 		}
 
-		GameEvent chosen = moves[s_Random.Next(moves.Count)];
+		// Online, every device with the game open plays the robot: its choice comes from the game and the turn.
+		CarcGameInfo info = aPlayer.GameInfo;
+		Random random = info != null && info.IsOnline ? new Random((MonoSingleton<NordadexManager>.Instance.DowManager.Persistence.CurrentGameDetails.game_id + info.CarcGameState.TurnPlayed).GetHashCode()) : s_Random;
+		GameEvent chosen = moves[random.Next(moves.Count)];
 		int followers;
 		if (AILevel != EAILevel.Easy && aPlayer.MeeplesLeft.TryGetValue(EMeepleType.Follower, out followers) && followers > 1)
 		{

@@ -329,6 +329,7 @@ public class LocalGameJobsTests
 		AnnPlays();
 		CarcPlayer ann = Info.Players[0], bob = Info.Players[1];
 		Info.IsOnline = true;
+		NordadexManager.Instance.DowManager.Persistence.CurrentGameDetails = new GameDetails();
 		bob.Agent = new HumanAgent();
 		ann.SetClock(600, 61);
 		Hud.StartCoroutine(Hud.Initialize(Info.Players));

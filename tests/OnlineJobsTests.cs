@@ -450,6 +450,27 @@ public partial class OnlineJobsTests
 	}
 
 	[Fact]
+	public void ARobotSeatOfAnOnlineGamePlaysTheSameMoveOnEveryDevice()
+	{
+		Boot();
+		ServerGame game = S.AddGame(Conf(3), GameStatus.in_progress, Bob, Me, Ann);
+		game.Status.forfeiters.Add(Bob.id);
+		// A row of six road tiles east of the start tile: the cloister drawn next fits beside eleven of them.
+		game.Status.game_state = System.Text.Encoding.UTF8.GetBytes("{\"GameVersions\":1,\"Players\":[" + string.Join(",", game.Status.players.Select((p, i) => "{\"Slot\":" + i + ",\"WWWId\":" + p.w_w_w_id + "}"))
+			+ "],\"Moves\":[" + string.Join(",", Enumerable.Range(0, 7).Select(x => "{\"TileId\":\"Base_" + (x > 0 ? 1 : 0) + "_" + x + "\",\"X\":" + x + "}")) + "],\"TilesLeft\":[\"Base_14_0\",\"Base_14_1\"]}");
+		List<string> played = new List<string>();
+		for (int load = 0; load < 2; load++)
+		{
+			GameInstance match = Resume(game);
+			TestWorld.Until(() => GM.GameInfo.CurrentPlayer.Name == Me.name);
+			Assert.Equal(8, match.Board.BoardState.TileCount);
+			GameEvent robot = GM.GameInfo.CarcGameState.Moves.Last();
+			played.Add(robot.TileId + " " + robot.X + "," + robot.Y + " " + robot.Rotation);
+		}
+		Assert.Equal(played[0], played[1]);
+	}
+
+	[Fact]
 	public void AGameListSayingItIsMyTurnWhileTheMatchWaitsOnAnotherPlayerReloadsIt()
 	{
 		foreach (var (meFirst, myTurn) in new[] { (false, false), (true, true), (false, true) })
