@@ -379,6 +379,10 @@ public class GameManager : MonoSingleton<GameManager> {
 	/// </summary>
 	public void AccepteInvitePrivateGame(long aGameId) {
 		if (ApplicationManager.useDebugLog) {Debug.Log(Time.frameCount + " GameManager :: ResumeOnlineGame : aGameId = " + aGameId);}
+		if (IsLoadingGame) {
+			if (ApplicationManager.useDebugLog) {Debug.LogWarning("GameManager :: AccepteInvitePrivateGame already loading game");}
+			return;
+		}
 		// These listeners are removed by the join-success or join-failure handler, whichever fires
 		// first, or by CleanPrivateListener.
 		MonoSingleton<GenericEventManager>.Instance.AddListener<com.zenmerix.Player>(EGlobalEvent.OnPlayerJoinedLobby, OnPlayerJoinedPrivateSucess);

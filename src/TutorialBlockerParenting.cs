@@ -62,6 +62,8 @@ public class TutorialBlockerParenting : MonoBehaviour
             m_AllowedGameObject[i].transform.SetParent(m_OldParents[i].transform);
             m_AllowedGameObject[i].transform.localPosition = new Vector3(m_AllowedGameObject[i].transform.localPosition.x, m_AllowedGameObject[i].transform.localPosition.y, mOriginalZ[i]);
         }
+        // The saved depths are used up: the next EnableTutorial saves them again in the objects' order.
+        mOriginalZ?.Clear();
     }
 
     public void EnableTutorial()

@@ -313,6 +313,14 @@ public class CameraWidgetJobsTests
 		Assert.False(blocker.gameObject.activeSelf);
 		Assert.Same(parent, button.parent);
 		Near(new Vector3(1f, 2f, 3f), button.localPosition);
+		// A second round, with an object put first and new depths, restores the new depths.
+		Transform first = Make<RectTransform>("First", null, parent).transform;
+		first.localPosition = new Vector3(0f, 0f, 7f);
+		button.localPosition = new Vector3(1f, 2f, 5f);
+		parenting.AddDisplayedElement(first.gameObject, parent.gameObject, true);
+		parenting.EnableTutorial();
+		parenting.DisableTutorial();
+		Assert.Equal((7f, 5f), (first.localPosition.z, button.localPosition.z));
 	}
 
 	[Fact]

@@ -210,6 +210,8 @@ public partial class OnlineJobsTests
 		ServerGame game = S.AddGame(Conf(aExp: 3), GameStatus.in_progress, Ann, Me);
 		game.Status.clock[0].clock.remaining = 1200;
 		GM.ResumeOnlineGame(game.Id);
+		// An invitation accepted while the resume is pending is ignored: the resumed game loads.
+		GM.AccepteInvitePrivateGame(Open(Conf(aPrivate: true), Ann).Id);
 		Assert.True(Is(EScreen.LoadingScreen));
 		TestWorld.Until(() => GM.Game != null && Is(EScreen.HUDScreen));
 		Assert.True(GM.GameInfo.IsOnline);
