@@ -24,6 +24,8 @@ public class ConnectionManager : MonoSingleton<ConnectionManager>
 
 	private bool m_PingWait;
 
+	private WWW m_PingRequest;
+
 	[SerializeField]
 	private bool m_WarnOnReconnect;
 
@@ -90,6 +92,10 @@ public class ConnectionManager : MonoSingleton<ConnectionManager>
 				this.m_Connected = false;
 				this.m_PingWait = false;
 				this.Resume();
+				if (this.m_PingRequest != null)
+				{
+					this.m_PingRequest.Dispose();
+				}
 				base.StopAllCoroutines();
 				MonoSingleton<NordadexManager>.Instance.DowManager.ServerConnection.Disconnect();
 				return;
@@ -201,7 +207,7 @@ public class ConnectionManager : MonoSingleton<ConnectionManager>
 		// A ping waits at most 5 seconds; after that it counts as failed even if still pending.
 		float tStatusDelay = 5f;
 		float tStatusElapsed = 0f;
-		WWW request = new WWW(this.m_PingURL);
+		WWW request = this.m_PingRequest = new WWW(this.m_PingURL);
 		while (!request.isDone)
 		{
 			tStatusElapsed += Time.unscaledDeltaTime;
@@ -219,9 +225,8 @@ public class ConnectionManager : MonoSingleton<ConnectionManager>
 				while (enumerator.MoveNext())
 				{
 					KeyValuePair<string, string> keyValuePair = enumerator.Current;
-					// Connected when any response header value holds "204", as the status line is
-					// among the headers.
-					if (keyValuePair.Value.Contains("204"))
+					// Connected when the status line, held under "STATUS" among the headers, is 204.
+					if (keyValuePair.Key == "STATUS" && keyValuePair.Value.Contains("204"))
 					{
 						connected = true;
 						break;
@@ -249,7 +254,7 @@ public class ConnectionManager : MonoSingleton<ConnectionManager>
 			// Stays busy through the 2-second pause so no other ping starts; the retry passes
 			// false so it fails for good next time.
 			this.m_PingWait = true;
-			yield return new WaitForSeconds(2f);
+			yield return new WaitForSecondsRealtime(2f);
 			base.StartCoroutine(this.WaitForInternetStatus(aCallback, false));
 		}
 		else

@@ -27,6 +27,10 @@ public class MatchmakingLobbyPlayer : MonoBehaviour
 	public void Reset()
 	{
 		m_MeepleImg.gameObject.SetActive(true);
+		if (m_Player != null)
+		{
+			m_Player.OnPlayerColorChanged -= UpdateColor;
+		}
 		m_Player = null;
 		UpdatePresence(null);
 		UpdateColor();

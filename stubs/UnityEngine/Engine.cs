@@ -359,6 +359,12 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) => m_Seconds = seconds;
 	}
 
+	public sealed class WaitForSecondsRealtime : YieldInstruction
+	{
+		internal readonly float m_Seconds;
+		public WaitForSecondsRealtime(float seconds) => m_Seconds = seconds;
+	}
+
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	/// <summary>A running coroutine: nested enumerators run inline on its stack.</summary>
@@ -406,6 +412,7 @@ namespace UnityEngine
 				switch (y)
 				{
 					case WaitForSeconds w: m_Until = Time.timeAsDouble + w.m_Seconds; return;
+					case WaitForSecondsRealtime r: m_Until = Time.unscaledTimeAsDouble + r.m_Seconds; return;
 					case Coroutine c:
 						if (c.m_Done) continue;
 						c.m_Waiters.Add(this);
@@ -428,6 +435,7 @@ namespace UnityEngine
 			{
 				case null: return Time.frameCount > m_Frame;
 				case WaitForSeconds _: return Time.frameCount > m_Frame && Time.timeAsDouble >= m_Until;
+				case WaitForSecondsRealtime _: return Time.frameCount > m_Frame && Time.unscaledTimeAsDouble >= m_Until;
 				case WWW w: return w.isDone;
 				default: return false;
 			}
@@ -449,6 +457,7 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time => (float)s_Time;
 		internal static double timeAsDouble => s_Time;
+		internal static double unscaledTimeAsDouble => s_Unscaled;
 		public static float unscaledTime => (float)s_Unscaled;
 		public static int frameCount { get; private set; }
 
