@@ -1,5 +1,4 @@
 using System.Collections;
-using UnityEngine;
 
 public class ApplicationManager : MonoSingleton<ApplicationManager> {
 	public ApplicationConfiguration m_Configuration = new ApplicationConfiguration();

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class GameFilter
 {
   public int m_MaxPlayerCount;

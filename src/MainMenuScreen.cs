@@ -1,10 +1,7 @@
 using UnityEngine;
-using System;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
-using com.zenmerix;
 using com.zenmerix.async;
 using allalor.screenmanager;
 

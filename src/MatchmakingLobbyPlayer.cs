@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.zenmerix;
-using com.zenmerix.async;
 using TMPro;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: vector, quaternion, colour, rectangle, curve and Mathf math, computed for real.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
