@@ -54,29 +54,17 @@ public class AvatarSpriteManager : MonoSingleton<AvatarSpriteManager>
 		{
 			// Takes just the first entry each frame; the entry is removed only when its download
 			// finishes, so a player is retried until then.
-			if (this.m_AvatarToRequest.Count > 0)
+			foreach (Player player in this.m_AvatarToRequest.Values)
 			{
-				using (Dictionary<int, Player>.Enumerator enumerator = this.m_AvatarToRequest.GetEnumerator())
-				{
-					if (enumerator.MoveNext())
-					{
-						KeyValuePair<int, Player> keyValuePair = enumerator.Current;
-						this.LoadAvatar(keyValuePair.Value);
-					}
-				}
+				this.LoadAvatar(player);
+				break;
 			}
 			// Both queues may start a download in the same frame, because m_IsBusy is not checked
 			// again between them.
-			if (this.m_UrlAvatarByWWWId.Count > 0)
+			foreach (KeyValuePair<int, string> urlAvatar in this.m_UrlAvatarByWWWId)
 			{
-				using (Dictionary<int, string>.Enumerator enumerator2 = this.m_UrlAvatarByWWWId.GetEnumerator())
-				{
-					if (enumerator2.MoveNext())
-					{
-						KeyValuePair<int, string> keyValuePair2 = enumerator2.Current;
-						this.LoadAvatar(keyValuePair2.Key, keyValuePair2.Value);
-					}
-				}
+				this.LoadAvatar(urlAvatar.Key, urlAvatar.Value);
+				break;
 			}
 		}
 	}
@@ -161,26 +149,26 @@ public class AvatarSpriteManager : MonoSingleton<AvatarSpriteManager>
 		{
 			return;
 		}
-		string text = string.Empty;
-		string text2 = string.Empty;
+		string url = string.Empty;
+		string imageName = string.Empty;
 		// Source order is image name, then full location, then uploaded id; if none is set both
 		// strings stay empty and the download is still started.
 		if (!string.IsNullOrEmpty(aPlayer.avatar.image))
 		{
-			text = string.Format(AvatarSpriteManager.m_DowAvatarsLocation, aPlayer.avatar.image);
-			text2 = aPlayer.avatar.image;
+			url = string.Format(AvatarSpriteManager.m_DowAvatarsLocation, aPlayer.avatar.image);
+			imageName = aPlayer.avatar.image;
 		}
 		else if (!string.IsNullOrEmpty(aPlayer.avatar.location))
 		{
-			text = aPlayer.avatar.location;
-			text2 = aPlayer.avatar.location;
+			url = aPlayer.avatar.location;
+			imageName = aPlayer.avatar.location;
 		}
 		else if (aPlayer.avatar.id > 0)
 		{
-			text = string.Format(AvatarSpriteManager.m_UploadedAvatarsLocation, aPlayer.avatar.id);
-			text2 = aPlayer.avatar.id.ToString();
+			url = string.Format(AvatarSpriteManager.m_UploadedAvatarsLocation, aPlayer.avatar.id);
+			imageName = aPlayer.avatar.id.ToString();
 		}
-		base.StartCoroutine(this.DownloadPlayerAvatar(text, text2, aPlayer.w_w_w_id));
+		base.StartCoroutine(this.DownloadPlayerAvatar(url, imageName, aPlayer.w_w_w_id));
 	}
 
 	private void LoadAvatar(int aWWWId, string aUrlAvatar)
@@ -189,18 +177,18 @@ public class AvatarSpriteManager : MonoSingleton<AvatarSpriteManager>
 		{
 			Debug.Log("AvatarSpriteManager::LoadAvatar");
 		}
-		string text = aUrlAvatar;
+		string imageName = aUrlAvatar;
 		// The cache key is the URL with its known host prefix cut off, so it matches the bare name
 		// used by the Player path.
-		if (text.Contains("cdn.zenmerix.com"))
+		if (imageName.Contains("cdn.zenmerix.com"))
 		{
-			text = text.Replace("https://cdn.zenmerix.com/images/avatars/", string.Empty);
+			imageName = imageName.Replace("https://cdn.zenmerix.com/images/avatars/", string.Empty);
 		}
-		if (text.Contains("uploads.nordadex.net"))
+		if (imageName.Contains("uploads.nordadex.net"))
 		{
-			text = text.Replace("https://uploads.nordadex.net/avatars/", string.Empty);
+			imageName = imageName.Replace("https://uploads.nordadex.net/avatars/", string.Empty);
 		}
-		base.StartCoroutine(this.DownloadPlayerAvatar(aUrlAvatar, text, aWWWId));
+		base.StartCoroutine(this.DownloadPlayerAvatar(aUrlAvatar, imageName, aWWWId));
 	}
 
 	private IEnumerator DownloadPlayerAvatar(string aUrl, string aImgName, int aWWWId)
@@ -226,9 +214,9 @@ public class AvatarSpriteManager : MonoSingleton<AvatarSpriteManager>
 		}
 		else
 		{
-			Sprite value = Sprite.Create(tex, new Rect(0f, 0f, (float)tex.width, (float)tex.height), new Vector2(0f, 0f));
+			Sprite sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0f, 0f));
 			this.m_AvatarNameByWWWId[aWWWId] = aImgName;
-			this.m_AvatarSpriteByName[aImgName] = value;
+			this.m_AvatarSpriteByName[aImgName] = sprite;
 		}
 		// Removing the id in both success and failure ends its retry from Update.
 		if (this.m_AvatarToRequest.ContainsKey(aWWWId))

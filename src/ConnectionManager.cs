@@ -82,8 +82,7 @@ public class ConnectionManager : MonoSingleton<ConnectionManager>
 		{
 			// Any change of local or external address, port or guid is treated as a lost
 			// connection and drops the server link.
-			bool flag = this.DetectIpAndPortChange();
-			if (flag)
+			if (this.DetectIpAndPortChange())
 			{
 				if (ApplicationManager.useDebugLog)
 				{
@@ -220,17 +219,13 @@ public class ConnectionManager : MonoSingleton<ConnectionManager>
 		bool connected = false;
 		if (request.isDone)
 		{
-			using (Dictionary<string, string>.Enumerator enumerator = request.responseHeaders.GetEnumerator())
+			foreach (KeyValuePair<string, string> header in request.responseHeaders)
 			{
-				while (enumerator.MoveNext())
+				// Connected when the status line, held under "STATUS" among the headers, is 204.
+				if (header.Key == "STATUS" && header.Value.Contains("204"))
 				{
-					KeyValuePair<string, string> keyValuePair = enumerator.Current;
-					// Connected when the status line, held under "STATUS" among the headers, is 204.
-					if (keyValuePair.Key == "STATUS" && keyValuePair.Value.Contains("204"))
-					{
-						connected = true;
-						break;
-					}
+					connected = true;
+					break;
 				}
 			}
 		}
