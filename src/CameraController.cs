@@ -232,9 +232,8 @@ public class CameraController : MonoBehaviour
 		// fraction. For example, speed 10, dt 0.02 and distance 4 give a fraction of 0.05, which
 		// is a 0.2 unit step. The Epsilon floor keeps the division finite once the target is
 		// reached.
-		float angle = Mathf.Max(Vector3.Distance(this.transform.position, targetPosition), Mathf.Epsilon);
-		Vector3 newPos = Vector3.Lerp(this.transform.position, targetPosition, Mathf.Clamp01(m_FollowTargetPos.m_MoveMaxSpeed * Time.deltaTime / angle));
-		this.transform.position = new Vector3(newPos.x, newPos.y, newPos.z);
+		float distance = Mathf.Max(Vector3.Distance(this.transform.position, targetPosition), Mathf.Epsilon);
+		this.transform.position = Vector3.Lerp(this.transform.position, targetPosition, Mathf.Clamp01(m_FollowTargetPos.m_MoveMaxSpeed * Time.deltaTime / distance));
 	}
 
 	public void		EnterOriFollowTarget()

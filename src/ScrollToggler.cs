@@ -29,7 +29,7 @@ public class ScrollToggler : MonoBehaviour
         ToggleStruct currentStruct = m_ToggleData[m_CurrentIndex];
         float maskHeight = currentStruct.m_ScrollRect.viewport.rect.height;
         // Content is taken to be the parent of the first page; throws on an empty page list.
-        RectTransform contentRect = currentStruct.m_PagesData[0].gameObject.transform.parent.gameObject.GetComponent<RectTransform>(); ;
+        RectTransform contentRect = currentStruct.m_PagesData[0].gameObject.transform.parent.gameObject.GetComponent<RectTransform>();
         float contentHeight = contentRect.anchoredPosition.y;
 
         int dataIndex = 0;
