@@ -1,11 +1,7 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
 using com.zenmerix;
 using allalor.screenmanager;
 using TMPro;
-using UnityEngine;
-using UnityEngine.UI;
 
 public class GameFilterScreen : CreateGameScreen2
 {
@@ -26,8 +22,8 @@ public class GameFilterScreen : CreateGameScreen2
     {
       // Expects exactly a GameListScreen at index 0 and a GameFilter at index 1; other shapes
       // throw on the cast.
-      object[] objArray = (object[]) aInfos;
-      this.SetInfo((GameListScreen) objArray[0], (GameFilter) objArray[1]);
+      object[] infos = (object[]) aInfos;
+      this.SetInfo((GameListScreen) infos[0], (GameFilter) infos[1]);
     }
     base.SetInfos(aInfos);
   }
@@ -70,14 +66,14 @@ public class GameFilterScreen : CreateGameScreen2
     MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameFilterScreen, EScreen.GameListScreen, AmplitudeNavAction.back, AmplitudeOtherAction.not_applicable);
     // Back hands over the untouched copy made on entry, so edits made on this screen are dropped.
     this.m_GameListScreen.Show(this.m_InitialGameFilter);
-    MonoSingleton<ScreenManager>.Instance.RemoveScreen((BaseScreen) this);
+    MonoSingleton<ScreenManager>.Instance.RemoveScreen(this);
   }
 
   public void OnDoneClick()
   {
     MonoSingleton<AmplitudeManager>.Instance.ScreenDisplay(AmplitudeContext.menu, EScreen.GameFilterScreen, EScreen.GameListScreen, AmplitudeNavAction.done, AmplitudeOtherAction.not_applicable);
     this.m_GameListScreen.Show(this.m_CurrentGameFilter);
-    MonoSingleton<ScreenManager>.Instance.RemoveScreen((BaseScreen) this);
+    MonoSingleton<ScreenManager>.Instance.RemoveScreen(this);
   }
 
   public void OnResetAllFilterClick()
@@ -91,21 +87,21 @@ public class GameFilterScreen : CreateGameScreen2
   {
     // The current filter goes along with the list screen, so the edits made so far are kept when
     // moving to the store.
-    this.OnSecureClick((Action) (() => this.ShowScreenAndCloseCurrent(EScreen.StoreProductScreen, true, (object) new object[2]
+    this.OnSecureClick(() => this.ShowScreenAndCloseCurrent(EScreen.StoreProductScreen, true, new object[]
     {
-      (object) this.m_ExpansionSelected,
-      (object) new object[2]
+      this.m_ExpansionSelected,
+      new object[]
       {
-        (object) this.m_GameListScreen,
-        (object) this.m_CurrentGameFilter
+        this.m_GameListScreen,
+        this.m_CurrentGameFilter
       }
-    }, true)));
+    }, true));
   }
 
   public void SetInfo(GameListScreen aGameListScreen, GameFilter aGameFilter)
   {
     Player myPlayer = MonoSingleton<NordadexManager>.Instance.DowManager.GetMyPlayer();
-    this.m_KarmaLevel = new List<int>((IEnumerable<int>) MonoSingleton<GameManager>.Instance.m_KarmaLevel);
+    this.m_KarmaLevel = new List<int>(MonoSingleton<GameManager>.Instance.m_KarmaLevel);
     // Walks from the highest karma level down and drops every level above the player's karma, so
     // only reachable levels stay selectable; the first one reached is selected. If the player is
     // below every level the list ends up empty.
@@ -160,19 +156,19 @@ public class GameFilterScreen : CreateGameScreen2
   private void SetTextValue(int aValue, TextMeshProUGUI aText)
   {
     // Values outside 0..2 keep the empty key.
-    string aKey = string.Empty;
+    string key = string.Empty;
     switch (aValue)
     {
       case 0:
-        aKey = this.m_AnyKey;
+        key = this.m_AnyKey;
         break;
       case 1:
-        aKey = this.m_YesKey;
+        key = this.m_YesKey;
         break;
       case 2:
-        aKey = this.m_NoKey;
+        key = this.m_NoKey;
         break;
     }
-    aText.text = LocalizationUtil.LocalizeString(this.m_LocSection, aKey);
+    aText.text = LocalizationUtil.LocalizeString(this.m_LocSection, key);
   }
 }

@@ -36,13 +36,13 @@ public class GameListGame : MonoBehaviour
       // not refresh its configuration.
       if (this.m_GameDetail == null)
       {
-        GameObject gameObject = Instantiate<GameObject>(this.m_ExpansionObj);
+        GameObject statObject = Instantiate(this.m_ExpansionObj);
         // Parented to this entry's parent rather than to the entry, so the panel is a sibling and
         // must be hidden and destroyed by hand.
-        gameObject.transform.SetParent(this.transform.parent);
-        gameObject.transform.localScale = Vector3.one;
-        gameObject.transform.localPosition = Vector3.zero;
-        this.m_Stat = gameObject.GetComponent<GameListStat>();
+        statObject.transform.SetParent(this.transform.parent);
+        statObject.transform.localScale = Vector3.one;
+        statObject.transform.localPosition = Vector3.zero;
+        this.m_Stat = statObject.GetComponent<GameListStat>();
         this.m_Stat.SetGameDetails(value.configuration);
       }
       this.m_GameDetail = value;
@@ -61,7 +61,7 @@ public class GameListGame : MonoBehaviour
   private void OnDestroy()
   {
     this.mBlockInputs = false;
-    if ((UnityEngine.Object) MonoSingleton<GenericEventManager>.Instance != (UnityEngine.Object) null)
+    if (MonoSingleton<GenericEventManager>.Instance != null)
     {
       // Listeners are removed here too, since a join in progress leaves them registered if the
       // entry is destroyed first.
@@ -85,7 +85,7 @@ public class GameListGame : MonoBehaviour
     this.m_RobotHotSwapImage.color = this.m_GameDetail.configuration.game_mode == GameConfiguration.GameMode.ROBOT_HOTSWAP ? MonoSingleton<GameManager>.Instance.m_RobotSwapActiveColor : MonoSingleton<GameManager>.Instance.m_RobotSwapInactiveColor;
     this.m_FriendPresentImage.color = MonoSingleton<GameManager>.Instance.GameInfo.IsAnyoneFriend(this.m_GameDetail.players) ? MonoSingleton<GameManager>.Instance.m_FriendPresentActiveColor : MonoSingleton<GameManager>.Instance.m_FriendPresentInactiveColor;
     // Reads players[0] for the name, so a game with no players would throw here.
-    this.m_GameNameText.text = string.Format(LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, this.m_GameDetail.configuration.name), (object) this.m_GameDetail.players[0].name);
+    this.m_GameNameText.text = string.Format(LocalizationUtil.LocalizeString(ELocalizationSection.UI_HUD, this.m_GameDetail.configuration.name), this.m_GameDetail.players[0].name);
     this.m_PlayerCountText.text = this.m_GameDetail.players.Count.ToString() + "/" + this.m_GameDetail.configuration.min_players.ToString();
     this.m_GameClockText.text = TimeSpanUtil.GetTimeText(TimeSpan.FromSeconds((double) this.m_GameDetail.configuration.timeout), EPlayerClockTimeFormat.HighestDivisibleMaxIsDays);
     this.m_CannotJoinReason = MonoSingleton<NordadexManager>.Instance.DowManager.CanJoin(this.m_GameDetail);
@@ -97,7 +97,7 @@ public class GameListGame : MonoBehaviour
   private void LockGameListScreenCanvas(bool aLock)
   {
     GameListScreen screen = MonoSingleton<ScreenManager>.Instance.GetScreen(EScreen.GameListScreen) as GameListScreen;
-    if (!(screen != null))
+    if (screen == null)
       return;
     screen.LockMasterCanvas(aLock);
   }
@@ -112,7 +112,7 @@ public class GameListGame : MonoBehaviour
     // Listeners are added before the request is sent so a fast reply is not missed.
     MonoSingleton<GenericEventManager>.Instance.AddListener<Player>(EGlobalEvent.OnPlayerJoinedLobby, new Action<Player>(this.PlayerJoinSuccess));
     MonoSingleton<GenericEventManager>.Instance.AddListener<LobbyJoinDeniedRequest.JoinError>(EGlobalEvent.OnPlayerJoinLobbyDenied, new Action<LobbyJoinDeniedRequest.JoinError>(this.PlayerJoinFailed));
-    CarcGameConfigurationData configurationData = (CarcGameConfigurationData) MonoSingleton<GameManager>.Instance.GameInfo.ExtractGameData(this.m_GameDetail.configuration);
+    CarcGameConfigurationData configurationData = MonoSingleton<GameManager>.Instance.GameInfo.ExtractGameData(this.m_GameDetail.configuration);
     // The joined game's expansions and options are copied into the local game info before joining.
     MonoSingleton<GameManager>.Instance.GameInfo.SetExpansion(configurationData.GameVersions);
     MonoSingleton<GameManager>.Instance.GameInfo.SetOption(configurationData.GameOptions);
@@ -140,21 +140,21 @@ public class GameListGame : MonoBehaviour
   {
     if (this.m_CannotJoinReason == ECannotJoinReason.None)
       return;
-    TooltipScreen screen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.TooltipScreen, EScreen.Unknown, (object) null, true) as TooltipScreen;
-    string aContent = string.Empty;
+    TooltipScreen screen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.TooltipScreen, EScreen.Unknown, null, true) as TooltipScreen;
+    string content = string.Empty;
     switch (this.m_CannotJoinReason)
     {
       case ECannotJoinReason.NotEnoughGamePlayed:
-        aContent = LocalizationUtil.LocalizeString(ELocalizationSection.Error_msg, "CARC_ERROR_SERVERBROWSER_NO20");
+        content = LocalizationUtil.LocalizeString(ELocalizationSection.Error_msg, "CARC_ERROR_SERVERBROWSER_NO20");
         // The count of 20 is passed into the localized text as its format argument.
-        aContent = string.Format(aContent, (object) "20");
+        content = string.Format(content, "20");
         break;
       case ECannotJoinReason.NotEnoughKarma:
       case ECannotJoinReason.NotEnoughRank:
-        aContent = LocalizationUtil.LocalizeString(ELocalizationSection.Error_msg, "CARC_ERROR_SERVERBROWSER_POPUP_CANNOT_JOIN_MIN_KARMA_RANKING");
+        content = LocalizationUtil.LocalizeString(ELocalizationSection.Error_msg, "CARC_ERROR_SERVERBROWSER_POPUP_CANNOT_JOIN_MIN_KARMA_RANKING");
         break;
     }
-    screen.SetInfo(this.m_ParentScreen, this.m_JoinBtn.transform, new Vector3(-3f, 0.0f, 0.0f), LocalizationUtil.LocalizeString(ELocalizationSection.Error_msg, "CARC_ERROR_GENERIC_ERROR_TITLE"), aContent);
+    screen.SetInfo(this.m_ParentScreen, this.m_JoinBtn.transform, new Vector3(-3f, 0.0f, 0.0f), LocalizationUtil.LocalizeString(ELocalizationSection.Error_msg, "CARC_ERROR_GENERIC_ERROR_TITLE"), content);
   }
 
   private void PlayerJoinSuccess(Player aPlayer)
@@ -174,7 +174,7 @@ public class GameListGame : MonoBehaviour
     this.LockGameListScreenCanvas(false);
     this.mBlockInputs = false;
     if (ApplicationManager.useDebugLog)
-      Debug.LogWarning((object) ("GameListGame :: PlayerJoinFailed : Cannot join the lobby. Maybe it is full? - cause = " + aCause.ToString()));
-    GenericPopup.Show("CARC_ERROR_POPUP_CANNOT_JOIN_LOBBY", ELocalizationSection.Error_msg, GenericPopup.EPopupButtons.Ok, (Action<GenericPopup.EPopupResult>) null);
+      Debug.LogWarning("GameListGame :: PlayerJoinFailed : Cannot join the lobby. Maybe it is full? - cause = " + aCause.ToString());
+    GenericPopup.Show("CARC_ERROR_POPUP_CANNOT_JOIN_LOBBY", ELocalizationSection.Error_msg, GenericPopup.EPopupButtons.Ok, null);
   }
 }
