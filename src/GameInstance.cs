@@ -72,11 +72,10 @@ public class GameInstance : MonoBehaviour
 
         GameInfo = MonoSingleton<GameManager>.Instance.GameInfo;
 
-        // There are six slots, indexed per player, matching the six versions scanned during
-        // loading.
-        m_MeepleMaterialPropertyBlocks = new MaterialPropertyBlock[6];
-        m_FlagMaterialPropertyBlocks = new MaterialPropertyBlock[6];
-        m_RegionViewerSingleMaterialPropertyBlocks = new MaterialPropertyBlock[6];
+        // One slot per player.
+        m_MeepleMaterialPropertyBlocks = new MaterialPropertyBlock[GameManager.MAX_PLAYERS];
+        m_FlagMaterialPropertyBlocks = new MaterialPropertyBlock[GameManager.MAX_PLAYERS];
+        m_RegionViewerSingleMaterialPropertyBlocks = new MaterialPropertyBlock[GameManager.MAX_PLAYERS];
 
         MonoSingleton<GameManager>.Instance.SetGameInstance(this);
 
@@ -419,9 +418,7 @@ public class GameInstance : MonoBehaviour
         //destroy the previous screen
         MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.ResultScreen);
 
-        AchievementUnlockedScreen achievementUnlockedScreen = null;
-
-        achievementUnlockedScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.AchievementUnlockedScreen) as AchievementUnlockedScreen;
+        AchievementUnlockedScreen achievementUnlockedScreen = MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.AchievementUnlockedScreen) as AchievementUnlockedScreen;
 
         AchievementData achievementData = MonoSingleton<AchievementManager>.Instance.GetFirtsNewAchievement;
         
@@ -512,7 +509,7 @@ public class GameInstance : MonoBehaviour
         if (ApplicationManager.useDebugLog)
             Debug.Log(Time.frameCount + MonoSingleton<GameManager>.Instance.GetGameID() + " GameInstance::LoadGameComponentsCoroutine");
         //tile prefabs bundle must be loaded first, to initialize all existing shader options
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < (int)EGameVersion.Last; ++i)
         {
             if (GameInfo.GameVersions.HasFlag(i))
             {

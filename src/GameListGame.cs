@@ -146,8 +146,8 @@ public class GameListGame : MonoBehaviour
     {
       case ECannotJoinReason.NotEnoughGamePlayed:
         content = LocalizationUtil.LocalizeString(ELocalizationSection.Error_msg, "CARC_ERROR_SERVERBROWSER_NO20");
-        // The count of 20 is passed into the localized text as its format argument.
-        content = string.Format(content, "20");
+        // The games needed for a ranked game go into the localized text as its format argument.
+        content = string.Format(content, DOWManager.GAMES_PLAYED_FOR_RANKED);
         break;
       case ECannotJoinReason.NotEnoughKarma:
       case ECannotJoinReason.NotEnoughRank:
