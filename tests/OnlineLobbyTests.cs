@@ -7,7 +7,7 @@ using com.zenmerix.server;
 using NordadexDigital.PlayReal.Plugin.Network;
 using Xunit;
 
-public partial class OnlineJobsTests
+public partial class OnlineTests
 {
 	/// <summary>A second client on the server, playing another player.</summary>
 	static ServerConnection Client(string aName, string aPassword)

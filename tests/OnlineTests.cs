@@ -9,7 +9,7 @@ using NordadexDigital.PlayReal.Plugin.Network;
 using UnityEngine;
 using Xunit;
 
-public partial class OnlineJobsTests
+public partial class OnlineTests
 {
 	static OnlineServer S { get { return OnlineServer.Current; } }
 	static DOWManager Dow { get { return NordadexManager.Instance.DowManager; } }

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using W = TestWorld;
 
-public class LocalGameJobsTests
+public class LocalGameTests
 {
 	static CarcGameInfo Info { get { return GameManager.Instance.GameInfo; } }
 	static GameInstance Game { get { return GameManager.Instance.Game; } }

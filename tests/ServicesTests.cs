@@ -16,7 +16,7 @@ using UnityEngine.Host;
 using UnityEngine.UI;
 using Xunit;
 
-public class ServicesJobsTests
+public class ServicesTests
 {
 	static List<object> Listen(EGlobalEvent aEvent)
 	{

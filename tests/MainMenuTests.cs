@@ -11,7 +11,7 @@ using UnityEngine.Host;
 using Xunit;
 using W = TestWorld;
 
-public class MainMenuJobsTests
+public class MainMenuTests
 {
 	static MainMenuScreen Menu { get { return W.Screen<MainMenuScreen>(EScreen.MainMenuScreen); } }
 	static GenericPopup Popup { get { return W.Screen<GenericPopup>(EScreen.GenericPopup); } }

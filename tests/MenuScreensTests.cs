@@ -7,7 +7,7 @@ using frima.localization.driver;
 using Xunit;
 using W = TestWorld;
 
-public class MenuScreensJobsTests
+public class MenuScreensTests
 {
 	static MainMenuScreen Menu { get { return W.Screen<MainMenuScreen>(EScreen.MainMenuScreen); } }
 	static CarcGameInfo Info { get { return GameManager.Instance.GameInfo; } }

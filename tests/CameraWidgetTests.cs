@@ -6,7 +6,7 @@ using UnityEngine.Host;
 using UnityEngine.UI;
 using Xunit;
 
-public class CameraWidgetJobsTests
+public class CameraWidgetTests
 {
 	/// <summary>Builds a component as a scene does: object inactive, component added, fields set, object activated.</summary>
 	static T Make<T>(string aName, Action<T> aSetup = null, Transform aParent = null) where T : Component
