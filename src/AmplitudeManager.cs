@@ -51,7 +51,7 @@ public class AmplitudeManager : MonoSingleton<AmplitudeManager> {
 		Send("gameplay_session", "playing", aPlaying, "total_seconds", m_GamePlaySeconds);
 	}
 
-	public void AchievementUnlock(object aAchievementType) {
+	public void AchievementUnlock(EAchievementType aAchievementType) {
 		Send("achievement_unlock", "achievement", aAchievementType);
 	}
 

@@ -47,7 +47,7 @@ public class AutoLocalizationTMP : MonoBehaviour
 			Debug.LogError("AutoLocalizationTMP -> no TextMeshProUGUI for key " + m_Key);
 			return;
 		}
-		string format = LocalizationUtil.LocalizeString((ELocalizationSection)System.Enum.Parse(typeof(ELocalizationSection), m_Section.ToString()), m_Key);
+		string format = LocalizationUtil.LocalizeString(System.Enum.Parse<ELocalizationSection>(m_Section.ToString()), m_Key);
 		m_Text.text = m_Args == null || m_Args.Length == 0 ? format : string.Format(LocalizationDriver.Current.Language.Culture, format, m_Args);
 	}
 }

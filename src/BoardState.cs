@@ -121,8 +121,8 @@ public class BoardState
 			m_Regions.Add(region);
 			if (region.Type == ERegionType.City)
 				city = region;
-			else if (region is FieldRegion)
-				field = (FieldRegion)region;
+			else if (region is FieldRegion fieldRegion)
+				field = fieldRegion;
 		}
 		if (city != null && field != null)
 			field.AdjacentCities.Add(city);
@@ -183,8 +183,8 @@ public class BoardState
 		root.Meeples.AddRange(other.Meeples);
 		root.OpenEdges += other.OpenEdges;
 		root.Meeples.ForEach(m => m.Region = root);
-		if (root is FieldRegion)
-			((FieldRegion)root).AdjacentCities.AddRange(((FieldRegion)other).AdjacentCities);
+		if (root is FieldRegion rootField)
+			rootField.AdjacentCities.AddRange(((FieldRegion)other).AdjacentCities);
 		other.Parts.Clear();
 		other.Meeples.Clear();
 		return root;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -125,7 +124,7 @@ public class CarcGameInfo : NordadexGameInfo
 		CarcGameConfigurationData data = new CarcGameConfigurationData();
 		data.GameVersions.FlagValue = aConfiguration.expansions;
 		data.GameOptions.GameMode = aConfiguration.game_mode;
-		data.GameOptions.TimeoutSeconds = Convert.ToDouble(aConfiguration.timeout);
+		data.GameOptions.TimeoutSeconds = aConfiguration.timeout;
 		data.GameOptions.MinPlayers = aConfiguration.min_players;
 		data.GameOptions.MaxPlayers = aConfiguration.max_players;
 		data.GameOptions.Ranked = aConfiguration.ranked;

@@ -113,7 +113,7 @@ public class CarcGameState : GameState
 			CarcPlayer player = seats.Find(p => p.WWWPlayerID == saved.WWWId);
 			if (player == null)
 			{
-				Agent agent = saved.Agent == EPlayerType.AI ? new AIAgent(saved.AILevel) : saved.Agent == EPlayerType.Tutorial ? new TutorialAgent() : (Agent)new HumanAgent();
+				Agent agent = saved.Agent == EPlayerType.AI ? new AIAgent(saved.AILevel) : saved.Agent == EPlayerType.Tutorial ? new TutorialAgent() : new HumanAgent();
 				player = new CarcPlayer(saved.Name, saved.LocalId, agent) { WWWPlayerID = saved.WWWId };
 				if (saved.Color != null && saved.Color.Length == 4)
 					player.PlayerColor = new Color(saved.Color[0], saved.Color[1], saved.Color[2], saved.Color[3]);

@@ -227,7 +227,7 @@ public class DOWManager {
 			bool gone = left || IsOutOfTime(aGame, player.id);
 			CarcPlayer seat = new CarcPlayer(player);
 			seat.Presence = left ? EPlayerPresence.Absent : EPlayerPresence.InGame;
-			seat.Agent = gone && player.id != GetMyPlayer().id ? (Agent)new AIAgent(EAILevel.Medium) : new HumanAgent();
+			seat.Agent = gone && player.id != GetMyPlayer().id ? new AIAgent(EAILevel.Medium) : new HumanAgent();
 			info.AddPlayer(seat);
 			if (clock != null && seat.ClockArmed()) {
 				seat.SetClock(seat.GetGameTotalTime().TotalSeconds, clock.clock.remaining);
@@ -252,7 +252,7 @@ public class DOWManager {
 	/// <summary>Sends the local player's remaining time in the current online game.</summary>
 	public void UpdatePlayerClock() {
 		CarcGameInfo gameInfo = MonoSingleton<NordadexManager>.Instance.GameInfo;
-		CarcPlayer me = gameInfo != null ? gameInfo.GetMyOnlinePlayer() as CarcPlayer : null;
+		CarcPlayer me = gameInfo != null ? gameInfo.GetMyOnlinePlayer() : null;
 		if (me != null && me.ClockArmed() && Persistence.CurrentGameDetails != null) {
 			ServerConnection.UpdateClock(Persistence.CurrentGameDetails.game_id, me.GetRemainingTime().TotalSeconds);
 		}

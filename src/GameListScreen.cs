@@ -122,21 +122,21 @@ public class GameListScreen : BaseScreen {
 	/// is a karma level index (GameManager.m_KarmaLevel) and the game must ask at least that
 	/// level; the game must hold every version set in the filter.
 	/// </summary>
-	public static bool Matches(GameFilter aFilter, GameConfiguration aGame) {
-		if (aFilter.m_MaxPlayerCount > 1 && aGame.max_players != aFilter.m_MaxPlayerCount) {
+	public static bool Matches(GameFilter aFilter, GameConfiguration aConfiguration) {
+		if (aFilter.m_MaxPlayerCount > 1 && aConfiguration.max_players != aFilter.m_MaxPlayerCount) {
 			return false;
 		}
-		if (aFilter.m_RobotHotSwap != 0 && (aGame.game_mode == GameConfiguration.GameMode.ROBOT_HOTSWAP) != (aFilter.m_RobotHotSwap == 1)) {
+		if (aFilter.m_RobotHotSwap != 0 && (aConfiguration.game_mode == GameConfiguration.GameMode.ROBOT_HOTSWAP) != (aFilter.m_RobotHotSwap == 1)) {
 			return false;
 		}
-		if (aFilter.m_RankedGame != 0 && aGame.ranked != (aFilter.m_RankedGame == 1)) {
+		if (aFilter.m_RankedGame != 0 && aConfiguration.ranked != (aFilter.m_RankedGame == 1)) {
 			return false;
 		}
 		List<int> levels = MonoSingleton<GameManager>.Instance.m_KarmaLevel;
-		if (levels != null && levels.Count > 0 && aGame.min_karma < levels[Mathf.Clamp(aFilter.m_MinimumKarma, 0, levels.Count - 1)]) {
+		if (levels != null && levels.Count > 0 && aConfiguration.min_karma < levels[Mathf.Clamp(aFilter.m_MinimumKarma, 0, levels.Count - 1)]) {
 			return false;
 		}
 		int versions = aFilter.m_GameExpansion.FlagValue;
-		return (aGame.expansions & versions) == versions;
+		return (aConfiguration.expansions & versions) == versions;
 	}
 }

@@ -109,8 +109,8 @@ public class GenericEventManager : MonoSingleton<GenericEventManager> {
 	}
 
 	private static T Arg<T>(object[] aArgs, int aIndex) {
-		if (aArgs != null && aIndex < aArgs.Length && aArgs[aIndex] is T) {
-			return (T)aArgs[aIndex];
+		if (aArgs != null && aIndex < aArgs.Length && aArgs[aIndex] is T value) {
+			return value;
 		}
 		return default(T);
 	}

@@ -100,7 +100,7 @@ public class HUDScreen : BaseScreen {
 		if (m_Tile == null) {
 			return;
 		}
-		string feature = m_Feature < 0 ? "none" : (m_Tile.Features[m_Feature].Type + " " + string.Concat("NESW".Where((side, i) => Tile.Covers(m_Tile.Features[m_Feature], i, m_Rotation)))).TrimEnd();
+		string feature = m_Feature < 0 ? "none" : (m_Tile.Features[m_Feature].Type + " " + string.Concat("NESW".Where((letter, side) => Tile.Covers(m_Tile.Features[m_Feature], side, m_Rotation)))).TrimEnd();
 		m_TileText.text = "Tile " + m_Tile.m_Id + ": " + string.Concat(Enumerable.Range(0, 4).Select(side => m_Tile.GetEdge(side, m_Rotation))) + (m_Tile.m_Cloister ? " and a cloister" : "") + ", follower: " + feature;
 		GameInstance game = MonoSingleton<GameManager>.Instance.Game;
 		foreach (GameEvent cell in game.Board.BoardState.GetValidPlacements(m_Tile).FindAll(m => m.Rotation == m_Rotation)) {
