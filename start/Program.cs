@@ -88,9 +88,9 @@ public static class Program
 				}
 			}
 		}
-		foreach (Allalor.Igloo.CheatManager.CheatDisplay cheats in UnityEngine.Object.FindObjectsOfType<Allalor.Igloo.CheatManager.CheatDisplay>())
+		foreach (Allalor.Igloo.CheatManager.CheatDisplay display in UnityEngine.Object.FindObjectsOfType<Allalor.Igloo.CheatManager.CheatDisplay>())
 		{
-			text.Append("[Cheats]\n  ").Append(cheats.Content.Trim()).Append("\n");
+			text.Append("[Cheats]\n  ").Append(display.Content.Trim()).Append("\n");
 		}
 		return text.ToString();
 	}

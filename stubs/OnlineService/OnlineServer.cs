@@ -111,7 +111,7 @@ namespace com.zenmerix.server
 			int first = status.players.FindIndex(p => p.id == aPlayerId);
 			if (first < 0)
 			{
-				throw new System.ArgumentException("player " + aPlayerId + " has no seat in game " + aGameId);
+				throw new ArgumentException("player " + aPlayerId + " has no seat in game " + aGameId);
 			}
 			status.active_player = aPlayerId;
 			status.next_player_ids.Clear();
@@ -254,18 +254,18 @@ namespace com.zenmerix.server
 		{
 			foreach (string line in File.ReadAllLines(aPath))
 			{
-				string[] f = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-				if (f.Length > 0 && f[0] == "account")
+				string[] fields = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (fields.Length > 0 && fields[0] == "account")
 				{
-					Player player = AddAccount(f[1], f[2]);
-					player.karma = int.Parse(f[3]);
-					player.games_played = int.Parse(f[4]);
+					Player player = AddAccount(fields[1], fields[2]);
+					player.karma = int.Parse(fields[3]);
+					player.games_played = int.Parse(fields[4]);
 				}
-				else if (f.Length > 0 && f[0] == "game")
+				else if (fields.Length > 0 && fields[0] == "game")
 				{
-					GameConfiguration configuration = new GameConfiguration { name = "{0}'s game", max_players = int.Parse(f[2]), timeout = int.Parse(f[3]), min_karma = int.Parse(f[4]), ranked = f[5] == "yes", expansions = int.Parse(f[7]) };
-					configuration.game_mode = f[6] == "yes" ? GameConfiguration.GameMode.ROBOT_HOTSWAP : GameConfiguration.GameMode.NORMAL;
-					AddGame(configuration, GameStatus.waiting_for_players, Accounts.Find(a => a.Player.name == f[1]).Player);
+					GameConfiguration configuration = new GameConfiguration { name = "{0}'s game", max_players = int.Parse(fields[2]), timeout = int.Parse(fields[3]), min_karma = int.Parse(fields[4]), ranked = fields[5] == "yes", expansions = int.Parse(fields[7]) };
+					configuration.game_mode = fields[6] == "yes" ? GameConfiguration.GameMode.ROBOT_HOTSWAP : GameConfiguration.GameMode.NORMAL;
+					AddGame(configuration, GameStatus.waiting_for_players, Accounts.Find(a => a.Player.name == fields[1]).Player);
 				}
 			}
 		}

@@ -124,7 +124,7 @@ namespace UnityEngine
 
 	public static class Network
 	{
-		internal static readonly string s_Guid = ((ulong)new Random().NextInt64(1, long.MaxValue)).ToString();
+		internal static readonly string s_Guid = new Random().NextInt64(1, long.MaxValue).ToString();
 		/// <summary>This machine's player; a test may set it to stand for a network change.</summary>
 		public static NetworkPlayer player { get; set; } = new NetworkPlayer("127.0.0.1", 0);
 	}

@@ -24,8 +24,6 @@ namespace UnityEngine.Host
 		public static bool IsResetting { get; private set; }
 		public static event Action FrameHooks;
 		public static event Action ResetHooks;
-		/// <summary>Every message given to Debug.LogError since the last Reset.</summary>
-
 		public static void PressKey(KeyCode key) => s_PendingKeys.Add(key);
 
 		public static void Frame(float deltaTime = 1f / 60f)
@@ -43,9 +41,9 @@ namespace UnityEngine.Host
 				s_PendingKeys.Clear();
 				for (int pass = 0; pass < 8; pass++)
 				{
-					var todo = Behaviours().Where(b => b.m_Notified && !b.m_Started).ToList();
-					if (todo.Count == 0) break;
-					foreach (var b in todo)
+					var unstarted = Behaviours().Where(b => b.m_Notified && !b.m_Started).ToList();
+					if (unstarted.Count == 0) break;
+					foreach (var b in unstarted)
 						if (b.m_Notified && !b.m_Started) { b.m_Started = true; Send(b, "Start"); }
 				}
 				Broadcast("FixedUpdate");
@@ -496,7 +494,6 @@ namespace UnityEngine
 		{
 			Console.Error.WriteLine("Error: " + message);
 		}
-
 	}
 
 	public static class Application
