@@ -154,10 +154,10 @@ public class CameraWidgetTests
 		bool mobile = Application.isMobilePlatform;
 		try
 		{
-			Behaviour low = Make<ForceRectTransformToPosition>("Low", f => f.m_RectTransform = (RectTransform)f.transform);
-			Behaviour medium = Make<ForceRectTransformToPosition>("Medium", f => f.m_RectTransform = (RectTransform)f.transform);
+			ForceRectTransformToPosition low = Make<ForceRectTransformToPosition>("Low", f => f.m_RectTransform = (RectTransform)f.transform);
+			ForceRectTransformToPosition medium = Make<ForceRectTransformToPosition>("Medium", f => f.m_RectTransform = (RectTransform)f.transform);
 			QualitySettings.SetQualityLevel(0);
-			Make<CameraQuality>("Camera", q => { q.m_DeactivateOnLow = new List<MonoBehaviour> { (MonoBehaviour)low, (MonoBehaviour)medium }; q.m_DeactivateOnMedium = new List<MonoBehaviour> { (MonoBehaviour)medium }; });
+			Make<CameraQuality>("Camera", q => { q.m_DeactivateOnLow = new List<MonoBehaviour> { low, medium }; q.m_DeactivateOnMedium = new List<MonoBehaviour> { medium }; });
 			Engine.Frame();
 			Assert.Equal((false, false), (low.enabled, medium.enabled));
 			QualitySettings.SetQualityLevel(1);
@@ -292,11 +292,11 @@ public class CameraWidgetTests
 	public void TutorialBlockerParentingLiftsTheAllowedObjectsToTheTutorialLayerAndPutsThemBack()
 	{
 		Engine.Reset();
-		Transform parent = Make<RectTransform>("Panel").transform;
-		Transform tutorial = Make<RectTransform>("TutorialParent").transform;
-		Transform blocker = Make<RectTransform>("Blocker").transform;
+		Transform parent = Make<RectTransform>("Panel");
+		Transform tutorial = Make<RectTransform>("TutorialParent");
+		Transform blocker = Make<RectTransform>("Blocker");
 		blocker.gameObject.SetActive(false);
-		Transform button = Make<RectTransform>("Button", null, parent).transform;
+		Transform button = Make<RectTransform>("Button", null, parent);
 		button.localPosition = new Vector3(1f, 2f, 3f);
 		TutorialBlockerParenting parenting = Make<TutorialBlockerParenting>("Blocking", p =>
 		{
@@ -342,9 +342,9 @@ public class CameraWidgetTests
 	public void ScrollTogglerSwapsPagesOutOfViewToTheirPlaceholdersAsTheScrollMoves()
 	{
 		Engine.Reset();
-		RectTransform viewport = Make<RectTransform>("Viewport", null).GetComponent<RectTransform>();
+		RectTransform viewport = Make<RectTransform>("Viewport");
 		viewport.sizeDelta = new Vector2(100f, 150f);
-		RectTransform content = Make<RectTransform>("Content", null, viewport).GetComponent<RectTransform>();
+		RectTransform content = Make<RectTransform>("Content", null, viewport);
 		content.sizeDelta = new Vector2(100f, 400f);
 		List<Text> texts = new List<Text>();
 		List<LayoutElementDummy> pages = new List<LayoutElementDummy>();

@@ -200,35 +200,35 @@ public class LocalGameTests
 	{
 		Start(1);
 		WaitTurn(0);
-		CarcPlayer ann = Info.Players[0], bob = Info.Players[1];
+		CarcPlayer ann = Info.Players[0], ai1 = Info.Players[1];
 		Region city = Root(ERegionType.City);
 		MeepleData[] meeples = {
 			Put(ann, city, EMeepleType.Follower),
 			Put(ann, Root(ERegionType.Field), EMeepleType.Follower),
-			Put(bob, Root(ERegionType.Road), EMeepleType.Follower) };
+			Put(ai1, Root(ERegionType.Road), EMeepleType.Follower) };
 		GameObject[] objects = meeples.Select(m => m.MeepleObject).ToArray();
 		Game.ClearRegionToAnimClose();
 		foreach (MeepleData meeple in meeples)
 			Game.AddRegionToAnimClose(meeple, city);
 		bool done = false;
 		float risen = 0f;
-		List<Vector3> camera = new List<Vector3>();
+		List<Vector3> cameraStops = new List<Vector3>();
 		Game.StartCoroutine(Game.StartAnimPointsCloseRegion(() => done = true));
 		W.Until(() =>
 		{
 			Vector3 at = GameManager.Instance.CamTarget.transform.position;
-			if (camera.Count == 0 || camera.Last() != at)
-				camera.Add(at);
+			if (cameraStops.Count == 0 || cameraStops.Last() != at)
+				cameraStops.Add(at);
 			risen = Mathf.Max(risen, objects[0].transform.position.y);
 			return done;
 		});
-		Assert.Equal(meeples.Select(m => m.MeepleSlot.position), camera.Skip(camera.Count - 3));
+		Assert.Equal(meeples.Select(m => m.MeepleSlot.position), cameraStops.Skip(cameraStops.Count - 3));
 		Assert.True(risen > 5f);
 		Assert.Equal(new[] { 1, 0 }, city.ShownPoints);
 		Assert.All(meeples, m => Assert.Null(m.MeepleObject));
 		Assert.All(objects, o => Assert.True(!o.activeSelf && o.transform.parent == GameManager.Instance.PoolCreatorGame.transform));
 		Assert.Equal("7", Hud.GetHUDPlayer(ann).MeepleNumberTxt.text);
-		Assert.Equal(7, bob.MeeplesLeft[EMeepleType.Follower]);
+		Assert.Equal(7, ai1.MeeplesLeft[EMeepleType.Follower]);
 		Assert.Equal(2, Sfx().Count(s => s == "FeatureCompleted"));
 	}
 
@@ -292,8 +292,8 @@ public class LocalGameTests
 	{
 		Start(1, EGameVersion.BigMeeple, EGameVersion.FarmersAndPigs);
 		WaitTurn(0);
-		CarcPlayer ann = Info.Players[0], bob = Info.Players[1];
-		HUDPlayer panel = Hud.GetHUDPlayer(ann), robot = Hud.GetHUDPlayer(bob);
+		CarcPlayer ann = Info.Players[0], ai1 = Info.Players[1];
+		HUDPlayer panel = Hud.GetHUDPlayer(ann), robot = Hud.GetHUDPlayer(ai1);
 		Assert.Equal(ann.PlayerColor, panel.MeepleTotal.color);
 		Assert.All(panel.MeepleImages, m => Assert.Equal(ann.PlayerColor, m.m_Image.color));
 		Assert.Equal(new[] { EMeepleType.Follower, EMeepleType.BigFollower, EMeepleType.Builder, EMeepleType.Pig },
@@ -309,7 +309,7 @@ public class LocalGameTests
 		Assert.False(panel.MeepleAnimator.GetBool("ShineTrigger"));
 		Assert.True(panel.HumanAvatar.gameObject.activeSelf);
 		Assert.True(robot.MediumAIAvatar.gameObject.activeSelf);
-		bob.Agent = new AIAgent(EAILevel.Hard);
+		ai1.Agent = new AIAgent(EAILevel.Hard);
 		Assert.True(robot.HardAIAvatar.gameObject.activeSelf && !robot.MediumAIAvatar.gameObject.activeSelf);
 		Assert.True(panel.PlayerAnimator.GetBool("IsPlayerTurn"));
 		Assert.False(robot.PlayerAnimator.GetBool("IsPlayerTurn"));
@@ -327,14 +327,14 @@ public class LocalGameTests
 		Start(1);
 		WaitTurn(0);
 		AnnPlays();
-		CarcPlayer ann = Info.Players[0], bob = Info.Players[1];
+		CarcPlayer ann = Info.Players[0], ai1 = Info.Players[1];
 		Info.IsOnline = true;
 		NordadexManager.Instance.DowManager.Persistence.CurrentGameDetails = new GameDetails();
-		bob.Agent = new HumanAgent();
+		ai1.Agent = new HumanAgent();
 		ann.SetClock(600, 61);
 		Hud.StartCoroutine(Hud.Initialize(Info.Players));
 		W.Frames(3);
-		HUDPlayer panel = Hud.GetHUDPlayer(ann), other = Hud.GetHUDPlayer(bob);
+		HUDPlayer panel = Hud.GetHUDPlayer(ann), other = Hud.GetHUDPlayer(ai1);
 		Hud.SetCurrentPlayer(ann);
 		W.Frames(1);
 		Assert.Equal("1m", panel.Clock.text);
@@ -347,12 +347,12 @@ public class LocalGameTests
 		ann.SetClock(600, 0);
 		W.Frames(1);
 		Assert.False(panel.ClockParent.activeSelf);
-		bob.Presence = EPlayerPresence.Absent;
+		ai1.Presence = EPlayerPresence.Absent;
 		Assert.True(other.PlayerAnimator.GetBool("IsDisconnected"));
-		bob.Presence = EPlayerPresence.InGame;
+		ai1.Presence = EPlayerPresence.InGame;
 		Assert.False(other.PlayerAnimator.GetBool("IsDisconnected"));
-		bob.Presence = EPlayerPresence.Absent;
-		bob.Agent = new AIAgent(EAILevel.Hard);
+		ai1.Presence = EPlayerPresence.Absent;
+		ai1.Agent = new AIAgent(EAILevel.Hard);
 		Assert.True(other.m_UserLeave.activeSelf);
 		ann.Agent = new AIAgent(EAILevel.Easy);
 		W.Until(() => Info.CarcGameState.TurnPlayed == 3);

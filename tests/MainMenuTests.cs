@@ -48,7 +48,7 @@ public class MainMenuTests
 	[Fact]
 	public void OneLocalSaveEnablesResumeWithTheSingularText()
 	{
-		W.Boot(aBeforeMenu: () => Save());
+		W.Boot(aBeforeMenu: Save);
 		Assert.True(Menu.m_ResumeBtn.interactable);
 		Assert.Equal("1 game in progress", Label(Menu.m_ResumeGameCount));
 	}
@@ -88,7 +88,7 @@ public class MainMenuTests
 	{
 		foreach (var (click, screen) in new[] { ("OnResumeClick", EScreen.ResumeGameScreen), ("OnLocalClick", EScreen.LocalMenuScreen), ("OnOptionClick", EScreen.OptionMenu), ("OnShopClick", EScreen.ShopScreen) })
 		{
-			W.Boot(aBeforeMenu: () => Save());
+			W.Boot(aBeforeMenu: Save);
 			W.Click(Menu, click);
 			Assert.False(W.Open(EScreen.MainMenuScreen));
 			Assert.True(W.Open(screen));

@@ -266,7 +266,7 @@ public partial class OnlineTests
 		Assert.True(lobby.gameObject.activeSelf && !TestWorld.Screen<BaseScreen>(EScreen.MainMenuScreen).gameObject.activeSelf);
 		Assert.True(GM.GameInfo.IsPrivate);
 		Assert.Equal(game.Id, Dow.ServerConnection.GameId);
-		Assert.Equal("Ann:Human Bob:Medium " + Me.name + ":Human", string.Join(" ", GM.GameInfo.Players.Select(p => p.Name + ":" + (p.Agent is AIAgent ? ((AIAgent)p.Agent).AILevel.ToString() : "Human"))));
+		Assert.Equal("Ann:Human Bob:Medium " + Me.name + ":Human", string.Join(" ", GM.GameInfo.Players.Select(p => p.Name + ":" + (p.Agent is AIAgent ai ? ai.AILevel.ToString() : "Human"))));
 		// Leaving the lobby shows the menu beneath it, which starts and resets the game info.
 		TestWorld.Click(lobby, "OnBackClick");
 		TestWorld.Frames(3);
@@ -409,9 +409,9 @@ public partial class OnlineTests
 		ServerConnection ann = Client("Ann", "a", game);
 		List<GameEvent> annHears = new List<GameEvent>();
 		ann.MoveEvent += (id, player, move) => annHears.Add(JsonConvert.DeserializeObject<GameEvent>(move));
-		GameInstance match = Resume(game);
+		Resume(game);
 		List<string> dealt = TileManager.Instance.GetTilesLeftIds();
-		match = Resume(game);
+		GameInstance match = Resume(game);
 		Assert.Equal(dealt, TileManager.Instance.GetTilesLeftIds());
 		GameEvent annMove = match.Board.BoardState.GetValidPlacements(match.GameFlow.CurrentTile)[0];
 		ann.SendMove(game.Id, JsonConvert.SerializeObject(annMove), null);

@@ -53,13 +53,13 @@ public class ServicesTests
 
 	static byte[] Png(int aW, int aH)
 	{
-		MemoryStream raw = new MemoryStream(), z = new MemoryStream(), png = new MemoryStream();
+		MemoryStream raw = new MemoryStream(), compressed = new MemoryStream(), png = new MemoryStream();
 		for (int y = 0; y < aH; y++) { raw.WriteByte(0); raw.Write(Enumerable.Repeat((byte)200, aW * 3).ToArray()); }
-		using (ZLibStream zs = new ZLibStream(z, CompressionLevel.Fastest, true)) zs.Write(raw.ToArray());
+		using (ZLibStream zs = new ZLibStream(compressed, CompressionLevel.Fastest, true)) zs.Write(raw.ToArray());
 		BinaryWriter w = new BinaryWriter(png);
 		w.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 13, 10, 26, 10 });
 		Chunk(w, "IHDR", BE((uint)aW).Concat(BE((uint)aH)).Concat(new byte[] { 8, 2, 0, 0, 0 }).ToArray());
-		Chunk(w, "IDAT", z.ToArray());
+		Chunk(w, "IDAT", compressed.ToArray());
 		Chunk(w, "IEND", new byte[0]);
 		return png.ToArray();
 	}
@@ -67,10 +67,10 @@ public class ServicesTests
 	/// <summary>A one-colour GIF whose LZW data sends a clear code before each pixel, so codes stay 3 bits.</summary>
 	static byte[] Gif(int aW, int aH)
 	{
-		List<byte> g = new List<byte>(System.Text.Encoding.ASCII.GetBytes("GIF89a"));
+		List<byte> gif = new List<byte>(System.Text.Encoding.ASCII.GetBytes("GIF89a"));
 		byte[] size = { (byte)aW, (byte)(aW >> 8), (byte)aH, (byte)(aH >> 8) };
-		g.AddRange(size); g.AddRange(new byte[] { 0x80, 0, 0, 255, 0, 0, 0, 0, 255, 0x2C, 0, 0, 0, 0 });
-		g.AddRange(size); g.AddRange(new byte[] { 0, 2 });
+		gif.AddRange(size); gif.AddRange(new byte[] { 0x80, 0, 0, 255, 0, 0, 0, 0, 255, 0x2C, 0, 0, 0, 0 });
+		gif.AddRange(size); gif.AddRange(new byte[] { 0, 2 });
 		List<byte> data = new List<byte>();
 		int bits = 0, n = 0;
 		foreach (int code in Enumerable.Range(0, aW * aH * 2).Select(i => i % 2 == 0 ? 4 : 0).Append(5))
@@ -82,10 +82,10 @@ public class ServicesTests
 		for (int i = 0; i < data.Count; i += 255)
 		{
 			List<byte> block = data.Skip(i).Take(255).ToList();
-			g.Add((byte)block.Count); g.AddRange(block);
+			gif.Add((byte)block.Count); gif.AddRange(block);
 		}
-		g.AddRange(new byte[] { 0, 0x3B });
-		return g.ToArray();
+		gif.AddRange(new byte[] { 0, 0x3B });
+		return gif.ToArray();
 	}
 
 	[Fact]
@@ -94,7 +94,7 @@ public class ServicesTests
 		TestWorld.Boot();
 		ConnectionManager connection = ConnectionManager.Instance;
 		ScreenLayouts.SetField(connection, "m_WarnOnReconnect", true);
-		List<object> errors = Listen(EGlobalEvent.OnInternetError), back = Listen(EGlobalEvent.OnInternetReconnected);
+		List<object> errors = Listen(EGlobalEvent.OnInternetError), reconnected = Listen(EGlobalEvent.OnInternetReconnected);
 		TestWorld.Frames(6, 1f);
 		Assert.True(Pings() >= 1);
 		Assert.True(connection.Connected);
@@ -105,13 +105,13 @@ public class ServicesTests
 		Assert.False(connection.Connected);
 		TestWorld.Frames(15, 1f);
 		Assert.Single(errors);
-		Assert.Empty(back);
+		Assert.Empty(reconnected);
 		TestWorld.Online = true;
-		TestWorld.Until(() => back.Count > 0, 20, 1f);
+		TestWorld.Until(() => reconnected.Count > 0, 20, 1f);
 		Assert.True(connection.Connected);
 		Assert.Contains("Online game", TestWorld.Screen<GenericPopup>(EScreen.GenericPopup).Content);
 		TestWorld.Frames(12, 1f);
-		Assert.Single(back);
+		Assert.Single(reconnected);
 		Assert.Single(errors);
 	}
 
