@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using allalor.screenmanager;
-using com.zenmerix.@async;
+using com.zenmerix.async;
 using UnityEngine;
 using Frima.Igloo.Sound;
 

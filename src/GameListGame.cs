@@ -5,7 +5,6 @@ using allalor.screenmanager;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Animator = UnityEngine.Animator;
 
 public class GameListGame : MonoBehaviour
 {
@@ -162,7 +161,7 @@ public class GameListGame : MonoBehaviour
     // Join events arrive for every player; only our own player's join moves to the waiting room.
     if (!MonoSingleton<GameManager>.Instance.GameInfo.IsMyPlayer(aPlayer))
       return;
-    MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.WaitingRoomScreen, EScreen.GameListScreen, (object) null, true);
+    MonoSingleton<ScreenManager>.Instance.AttachScreen(EScreen.WaitingRoomScreen, EScreen.GameListScreen, null, true);
     MonoSingleton<ScreenManager>.Instance.RemoveScreen(EScreen.GameListScreen);
   }
 
